@@ -81,20 +81,19 @@ namespace UnityStandIn
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Time.frameCount++;
+            foreach (var b in LiveBehaviours().ToList())
+                if (!b.started && b.isActiveAndEnabled && !b.destroyed)
+                {
+                    b.started = true;
+                    Invoke(b, "Start");
+                }
             while (mainQueue.TryDequeue(out var action)) Run(action);
             foreach (var m in laterMessages.Where(m => m.frame <= Time.frameCount).ToList())
             {
                 laterMessages.Remove(m);
                 Run(m.action);
             }
-            var behaviours = LiveBehaviours().ToList();
-            foreach (var b in behaviours)
-                if (!b.started && b.isActiveAndEnabled && !b.destroyed)
-                {
-                    b.started = true;
-                    Invoke(b, "Start");
-                }
-            foreach (var b in behaviours)
+            foreach (var b in LiveBehaviours().ToList())
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Invoke(b, "Update");
             foreach (var co in coroutines.ToList()) StepCoroutine(co);
             DG.Tweening.TweenManager.Update(deltaTime);
@@ -210,6 +209,9 @@ namespace UnityStandIn
                 current = current.children.FirstOrDefault(c => c.name == parts[i]);
             return current?.gameObject;
         }
+
+        /// <summary>Everything below the transform, depth-first.</summary>
+        public static IEnumerable<Transform> Below(Transform t) { return t.Descendants(); }
 
         public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
