@@ -161,6 +161,7 @@ public static class Scene
     static void BuildFirstRight(GameObject panel)
     {
         var toggles = At(panel, "Image/toggleTrans").gameObject;
+        for (int i = 0; i < 9; i++) At(toggles, i.ToString());
         var sex = At(toggles, "0").gameObject.AddComponent<ToggleGroup>();
         var age = At(toggles, "3").gameObject.AddComponent<ToggleGroup>();
         for (int i = 1; i < 9; i++)

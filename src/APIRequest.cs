@@ -322,9 +322,12 @@ static string shareChannel = null;
 
 
         // This reverses the steps in Send: URL-decode first, then decipher. Local error messages
-        // go through the same two steps.
-        text = (HttpUtility.UrlDecode(text));
-        text = EncryptDecipherTool.Decipher(text);
+        // are plain text and stay as they are.
+        if (request.State == HTTPRequestStates.Finished)
+        {
+            text = (HttpUtility.UrlDecode(text));
+            text = EncryptDecipherTool.Decipher(text);
+        }
 
         string nsLog = "Response:  " + request.Uri.AbsoluteUri + "  " + text;
         Debug.Log(string.Format("<color=#34F91A>{0}</color>", nsLog));

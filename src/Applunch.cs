@@ -23,6 +23,7 @@ public class Applunch : MonoBehaviour
             else
             {
                 Debug.LogError("APIRquest Error");
+                Check();
             }
         });
     }

@@ -45,10 +45,9 @@ public class AudioManager : MonoSingleton<AudioManager>
 
     public void PlayRightSound()
     {
-        if (_audioSource.clip != null)
-        {
-            Destroy(_audioSource.clip);
-        }
+        if (_audioSource.isPlaying) return;
+
+        PlaySoundEffect(SoundEffect.Right);
     }
 
     /// <summary>

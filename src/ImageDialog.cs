@@ -22,7 +22,7 @@ public class ImageDialog : MonoSingleton<ImageDialog>
         transform.GetChild(0).GetComponent<Image>().DOFade(1, 0.2f);
         transform.GetChild(1).GetComponent<Text>().DOFade(1, 0.2f);
         transform.GetChild(2).GetComponent<Text>().DOFade(1, 0.2f);
-        text.text = "翻倍成功，已获得奖励~";
+        text.text = str;
         // Each call starts its own two-second timer, so a second Show within that window is faded
         // out by the first timer.
         StartCoroutine(Hide());

@@ -906,7 +906,7 @@ public class UtilTools
         int[] allResultBytes = new int[floatArrayLength];
         for (int i = 0; i < floatArrayLength; i++)
         {
-            allResultBytes[i] = (BitConverter.ToInt16(datas, i * floatTypeLength));
+            allResultBytes[i] = (BitConverter.ToInt32(datas, i * floatTypeLength));
         }
         return allResultBytes;
     }

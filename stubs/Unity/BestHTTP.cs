@@ -26,6 +26,7 @@ namespace BestHTTP
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         readonly List<(string field, byte[] data, string file, string mime)> binaries = new List<(string, byte[], string, string)>();
         readonly CancellationTokenSource abort = new CancellationTokenSource();
+        int world;
 
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
@@ -53,7 +54,7 @@ namespace BestHTTP
         public HTTPRequest Send()
         {
             State = HTTPRequestStates.Queued;
-            Host.BeginPending();
+            world = Host.BeginPending();
             Task.Run(Run);
             return this;
         }
@@ -136,8 +137,8 @@ namespace BestHTTP
                 State = state;
                 try { callback?.Invoke(this, response); }
                 catch (Exception e) { Debug.LogException(e); }
-                finally { if (last) Host.EndPending(); }
-            });
+                finally { if (last) Host.EndPending(world); }
+            }, world);
         }
     }
 

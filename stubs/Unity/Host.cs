@@ -26,6 +26,8 @@ namespace UnityStandIn
         static readonly List<UnityEngine.Object> frameDestroys = new List<UnityEngine.Object>();
         static readonly SemaphoreSlim signal = new SemaphoreSlim(0);
         static int pending;
+        /// <summary>Counts resets; background work started in an earlier world is dropped.</summary>
+        internal static int World;
 
         /// <summary>The data folder: persistentDataPath and temporaryCachePath lie under it.</summary>
         public static string DataFolder { get; private set; }
@@ -57,6 +59,7 @@ namespace UnityStandIn
             timedDestroys.Clear();
             frameDestroys.Clear();
             DG.Tweening.TweenManager.Clear();
+            Interlocked.Increment(ref World);
             Interlocked.Exchange(ref pending, 0);
             Logs.Clear();
             OpenedUrls.Clear();
@@ -87,8 +90,8 @@ namespace UnityStandIn
                     b.started = true;
                     Invoke(b, "Start");
                 }
-            while (mainQueue.TryDequeue(out var action)) Run(action);
-            foreach (var m in laterMessages.Where(m => m.frame <= Time.frameCount).ToList())
+            for (int n = mainQueue.Count; n > 0 && mainQueue.TryDequeue(out var action); n--) Run(action);
+            foreach (var m in laterMessages.Where(m => m.frame <= Time.frameCount && Volatile.Read(ref pending) == 0).ToList())
             {
                 laterMessages.Remove(m);
                 Run(m.action);
@@ -123,7 +126,7 @@ namespace UnityStandIn
             int quiet = 0;
             while (DateTime.UtcNow < end)
             {
-                if (!mainQueue.IsEmpty || laterMessages.Count > 0)
+                if (!mainQueue.IsEmpty || laterMessages.Count > 0 && Volatile.Read(ref pending) == 0)
                 {
                     Frame(deltaTime);
                     quiet = 0;
@@ -144,13 +147,19 @@ namespace UnityStandIn
         public static bool Idle { get { return mainQueue.IsEmpty && laterMessages.Count == 0 && Volatile.Read(ref pending) == 0; } }
 
         /// <summary>Queues work to run on the main thread during the next frame (thread-safe).</summary>
-        public static void Post(Action action)
+        public static void Post(Action action) { Post(action, World); }
+
+        internal static void Post(Action action, int world)
         {
+            if (world != World) return;
             mainQueue.Enqueue(action);
             signal.Release();
         }
 
-        /// <summary>Delivers a message on a later frame, as the phone's answers arrive.</summary>
+        /// <summary>
+        /// Delivers a message on a later frame once no request is pending, as the phone's answers
+        /// arrive (a video or a login takes longer than the requests sent before it).
+        /// </summary>
         public static void PostLater(Action action, int frames = 1)
         {
             laterMessages.Add((Time.frameCount + frames, action));
@@ -167,8 +176,12 @@ namespace UnityStandIn
             });
         }
 
-        internal static void BeginPending() { Interlocked.Increment(ref pending); }
-        internal static void EndPending() { Interlocked.Decrement(ref pending); signal.Release(); }
+        internal static int BeginPending() { Interlocked.Increment(ref pending); return World; }
+        internal static void EndPending(int world)
+        {
+            if (world == World) Interlocked.Decrement(ref pending);
+            signal.Release();
+        }
 
         static void Run(Action action)
         {

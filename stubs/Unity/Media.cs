@@ -38,7 +38,7 @@ namespace UnityStandIn
 
         internal static void Start(string url, Action<byte[], int, string> done)
         {
-            Host.BeginPending();
+            int world = Host.BeginPending();
             Task.Run(async () =>
             {
                 byte[] data = null;
@@ -61,8 +61,8 @@ namespace UnityStandIn
                     }
                 }
                 catch (Exception e) { error = e.Message; }
-                try { done(data, status, error); }
-                finally { Host.EndPending(); }
+                try { if (world == Host.World) done(data, status, error); }
+                finally { Host.EndPending(world); }
             });
         }
 
