@@ -31,18 +31,21 @@ public static class Program
 
         var clock = Stopwatch.StartNew();
         double last = 0, resumeAt = 0;
+        int idleFrames = 0;
         while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
             Host.Frame((float)Math.Min(now - last, 0.1));
             last = now;
-            if (now >= resumeAt && Host.Idle && commands.TryTake(out var command))
+            idleFrames = Host.Idle ? idleFrames + 1 : 0;
+            if (now >= resumeAt && idleFrames > 2 && commands.TryTake(out var command))
             {
                 Console.WriteLine("> " + command);
                 var parts = command.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
                 if (parts.Length == 0) continue;
                 try
                 {
+                    idleFrames = 0;
                     switch (parts[0])
                     {
                         case "quit": return;

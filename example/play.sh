@@ -4,8 +4,10 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 port="${GAME_SERVER_PORT:-8765}"
-dotnet build stubs/GameServer/GameServer.csproj -v q -nologo >&2
-dotnet build example/Example.csproj -v q -nologo >&2
+log="${TMPDIR:-/tmp}/game-build.log"
+for project in stubs/GameServer/GameServer.csproj example/Example.csproj; do
+  dotnet build "$project" -v q -nologo > "$log" 2>&1 || { cat "$log" >&2; exit 1; }
+done
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" > "${TMPDIR:-/tmp}/game-server.log" 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT

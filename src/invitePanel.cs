@@ -283,7 +283,7 @@ public class invitePanel : MonoBehaviour
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 
         // The boundary value itself is refused: 0.3 shows the notice, 0.31 sends the request.
-        if (count <= 0.3)
+        if (count <= 0.3f)
         {
             MonoSingleton<DialogPanel>.Instance.showDialog("满0.3元可提现，秒到账");
             return;
