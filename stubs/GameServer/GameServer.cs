@@ -23,6 +23,7 @@ namespace GameServerStandIn
         {
             public string Endpoint;
             public Dictionary<string, string> Params;
+            public Dictionary<string, string> Headers;
             public override string ToString() { return Endpoint + " " + string.Join("&", Params.Select(p => p.Key + "=" + p.Value)); }
         }
 
@@ -141,7 +142,8 @@ namespace GameServerStandIn
         string Reply(string endpoint, HttpListenerRequest request)
         {
             var p = Params(request);
-            lock (received) received.Add(new Received { Endpoint = endpoint, Params = p });
+            var headers = request.Headers.AllKeys.ToDictionary(k => k.ToLowerInvariant(), k => request.Headers[k]);
+            lock (received) received.Add(new Received { Endpoint = endpoint, Params = p, Headers = headers });
             Console.WriteLine("[server] " + request.HttpMethod + " " + endpoint + " " + string.Join("&", p.Select(x => x.Key + "=" + x.Value)));
             JsonNode answer;
             lock (answers) answer = answers[endpoint].DeepClone();
