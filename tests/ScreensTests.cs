@@ -226,7 +226,7 @@ public class ScreensTests
         Assert.False(game.Object(Bags + "/2/0/0").GetComponent<Animation>().isPlaying);
         Assert.False(game.Active("ManyBagPanel/Image/cash"));
 
-        foreach (var (okNum, lit) in new[] { (2, 1), (3, 2), (7, 4), (12, 8), (19, 11), (20, 12) })
+        foreach (var (okNum, lit) in new[] { (2, 1), (3, 2), (4, 3), (7, 4), (12, 8), (19, 11), (20, 12) })
         {
             game.Answer("ad_task/init", "ok_num", okNum);
             game.Click("bottomPanel/0");
