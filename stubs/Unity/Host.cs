@@ -39,7 +39,6 @@ namespace UnityStandIn
         public static readonly List<string> OpenedUrls = new List<string>();
         /// <summary>False keeps Debug.Log (not errors) off the console; the lines still reach Logs.</summary>
         public static bool Verbose = true;
-        public static event Action OnReset;
 
         static Host()
         {
@@ -73,7 +72,6 @@ namespace UnityStandIn
             PlayerPrefs.Reload();
             Resources.Clear();
             AndroidStandIns.Reset();
-            OnReset?.Invoke();
         }
 
         // ---------------------------------------------------------------- frames
@@ -147,8 +145,6 @@ namespace UnityStandIn
         public static bool Idle { get { return mainQueue.IsEmpty && laterMessages.Count == 0 && Volatile.Read(ref pending) == 0; } }
 
         /// <summary>Queues work to run on the main thread during the next frame (thread-safe).</summary>
-        public static void Post(Action action) { Post(action, World); }
-
         internal static void Post(Action action, int world)
         {
             if (world != World) return;
@@ -160,7 +156,7 @@ namespace UnityStandIn
         /// Delivers a message on a later frame once no request is pending, as the phone's answers
         /// arrive (a video or a login takes longer than the requests sent before it).
         /// </summary>
-        public static void PostLater(Action action, int frames = 1)
+        static void PostLater(Action action, int frames = 1)
         {
             laterMessages.Add((Time.frameCount + frames, action));
         }
@@ -241,12 +237,12 @@ namespace UnityStandIn
             var toggle = g.components.OfType<Toggle>().FirstOrDefault();
             if (button != null)
             {
-                if (!button.enabled || !button.interactable) throw new InvalidOperationException(path + " is not clickable");
+                if (!button.enabled) throw new InvalidOperationException(path + " is not clickable");
                 button.onClick.Invoke();
             }
             else if (toggle != null)
             {
-                if (!toggle.enabled || !toggle.interactable) throw new InvalidOperationException(path + " is not clickable");
+                if (!toggle.enabled) throw new InvalidOperationException(path + " is not clickable");
                 if (toggle.isOn && toggle.group != null && !toggle.group.allowSwitchOff) return;
                 toggle.isOn = !toggle.isOn;
             }

@@ -83,10 +83,7 @@ namespace UnityEngine
     public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     /// <summary>Sound is a device: a clip is blank and carries only its name.</summary>
-    public sealed class AudioClip : Object
-    {
-        public float length { get { return 0; } }
-    }
+    public sealed class AudioClip : Object { }
 
     public sealed class AudioSource : Behaviour
     {
@@ -319,14 +316,12 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isHttpError { get; private set; }
         public bool isNetworkError { get; private set; }
-        public long responseCode { get; private set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
             Fetch.Start(url, (data, status, err) =>
             {
-                responseCode = status;
                 error = err;
                 isNetworkError = err != null && status == 0;
                 isHttpError = status >= 400;

@@ -244,7 +244,6 @@ namespace UnityEngine
 
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
         public void SetAsLastSibling() { var list = SiblingList(); list.Remove(this); list.Add(this); }
-        public int GetSiblingIndex() { return SiblingList().IndexOf(this); }
         List<Transform> SiblingList() { return parentTransform != null ? parentTransform.children : Host.roots; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }

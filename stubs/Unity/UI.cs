@@ -66,10 +66,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
     }
 
-    public class Selectable : MonoBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
+    public class Selectable : MonoBehaviour { }
 
     public class Button : Selectable
     {
@@ -119,9 +116,7 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         float current;
-        public float minValue { get; set; } = 0;
-        public float maxValue { get; set; } = 1;
-        public float value { get { return current; } set { current = float.IsNaN(value) ? value : Math.Clamp(value, minValue, maxValue); } }
+        public float value { get { return current; } set { current = float.IsNaN(value) ? value : Math.Clamp(value, 0, 1); } }
     }
 
     public class CanvasScaler : MonoBehaviour
@@ -175,6 +170,5 @@ namespace UnityEngine.UI
         public void Clear() { vertices.Clear(); indices.Clear(); }
         public void AddVert(UIVertex v) { vertices.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = vertices[i]; }
     }
 }
