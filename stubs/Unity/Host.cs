@@ -238,13 +238,13 @@ namespace UnityStandIn
             if (button != null)
             {
                 if (!button.enabled) throw new InvalidOperationException(path + " is not clickable");
-                button.onClick.Invoke();
+                Run(button.onClick.Invoke);
             }
             else if (toggle != null)
             {
                 if (!toggle.enabled) throw new InvalidOperationException(path + " is not clickable");
                 if (toggle.isOn && toggle.group != null && !toggle.group.allowSwitchOff) return;
-                toggle.isOn = !toggle.isOn;
+                Run(() => toggle.isOn = !toggle.isOn);
             }
             else throw new InvalidOperationException(path + " is not a button or toggle");
         }
