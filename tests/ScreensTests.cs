@@ -383,7 +383,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J17_Withdraw_refuses_low_balances_and_lower_tiers_and_gates_0_3_on_videos()
+    public void J17_Withdraw_refuses_low_balances_and_lower_tiers_answers_301_and_302_and_gates_0_3_on_videos()
     {
         using var game = Game.AtQuiz(g =>
         {
@@ -405,6 +405,12 @@ public class ScreensTests
         Assert.True(game.Active("tixianPanel/tixian1"));
         Assert.Contains("需要猜歌到<color=#FF7842FF>30关</color>", game.Text("tixianPanel/tixian1/Image/Text (2)"));
         game.Click("tixianPanel/tixian1/Image/close");
+        game.Server.Answer("tuixy/share_info")["code"] = 302;
+        game.Click(Tx + "/middle/tixian");
+        Assert.True(game.Active("tixianPanel/tixian"));
+        Assert.Equal("需邀3名好友助力提现 | 已邀： 1人", game.Text("tixianPanel/tixian/Image/Text (3)"));
+        Assert.Equal("邀请好友助力", game.Text("tixianPanel/tixian/Image/Button/0"));
+        game.Click("tixianPanel/tixian/Image/close");
 
         game.Click(Tx + "/middle/GameObject/0.3");
         game.Click(Tx + "/middle/tixian");
