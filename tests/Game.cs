@@ -62,6 +62,16 @@ public sealed class Game : IDisposable
         });
     }
 
+    /// <summary>At the quiz past the first right answer, with songs that carry no red bag: a right answer opens rightPanel1.</summary>
+    public static Game AtQuizWithoutRedBag()
+    {
+        return AtQuiz(g =>
+        {
+            Data.isOpen = 1;
+            g.Answer("gecai/getTi", "red", 0);
+        });
+    }
+
     /// <summary>The server puts question n's right title at option n mod 3.</summary>
     public void AnswerRight(int question) { Click("mainPanel/main/option" + question % 3); }
     public void AnswerWrong(int question) { Click("mainPanel/main/option" + (question + 1) % 3); }

@@ -124,11 +124,7 @@ public class QuizTests
     [Fact]
     public void J3_Quiz_wrong_answer_can_be_retried_and_no_red_bag_opens_the_other_reward()
     {
-        using var game = Game.AtQuiz(g =>
-        {
-            Game.Data.isOpen = 1;
-            g.Answer("gecai/getTi", "red", 0);
-        });
+        using var game = Game.AtQuizWithoutRedBag();
         game.AnswerWrong(1);
         Assert.True(game.Active("wrongPanel"));
         Assert.Equal("option_wrong", game.Object("mainPanel/main/option2").GetComponent<Image>().sprite.name);
@@ -287,11 +283,7 @@ public class QuizTests
     [Fact]
     public void J8_Right_answer_red_bag_closes_to_the_next_song_or_opens_after_a_video()
     {
-        using var game = Game.AtQuiz(g =>
-        {
-            Game.Data.isOpen = 1;
-            g.Answer("gecai/getTi", "red", 0);
-        });
+        using var game = Game.AtQuizWithoutRedBag();
         game.AnswerRight(1);
         Assert.True(game.Active("rightPanel1"));
         Assert.Throws<InvalidOperationException>(() => game.Click("rightPanel1/next"));
@@ -314,11 +306,7 @@ public class QuizTests
     [Fact]
     public void J9_Reward_panel_shows_the_award_locks_next_and_doubles_after_a_video()
     {
-        using var game = Game.AtQuiz(g =>
-        {
-            Game.Data.isOpen = 1;
-            g.Answer("gecai/getTi", "red", 0);
-        });
+        using var game = Game.AtQuizWithoutRedBag();
         game.AnswerRight(1);
         game.Click("rightPanel1/open");
         Assert.Equal("title_red", game.Object("getCashPanel/title").GetComponent<Image>().sprite.name);
