@@ -74,25 +74,35 @@ public static class Program
     {
         var target = Host.FindPath(Full(parts[1])) ?? GameObject.Find(parts[1]);
         if (target == null) throw new InvalidOperationException("no object " + parts[1]);
-        target.SendMessage(parts[2], parts.Length > 3 ? parts[3] : null);
+        target.SendMessage(parts[2], parts.Length > 3 ? parts[3] : "");
     }
 
-    /// <summary>Prints the active screens, the visible texts under the path with their paths, and what is playing.</summary>
+    /// <summary>
+    /// Prints the active screens, the visible texts under the path with their paths (those of a
+    /// hidden path as it would show them), and what is playing.
+    /// </summary>
     static void Show(string path)
     {
         var root = Host.FindPath(Full(path));
         if (root == null) throw new InvalidOperationException("no object at " + path);
+        if (!root.activeInHierarchy) Console.WriteLine("  " + path + " is hidden");
         foreach (var screen in Host.FindPath("Canvas").transform)
             if (((Transform)screen).gameObject.activeSelf && root.name == "Canvas") Console.WriteLine("  screen " + ((Transform)screen).name);
         foreach (var t in new[] { root.transform }.Concat(Host.Below(root.transform)))
         {
             var text = t.gameObject.GetComponents<Text>().FirstOrDefault();
-            if (text != null && t.gameObject.activeInHierarchy && text.color.a > 0 && !string.IsNullOrEmpty(text.text))
+            if (text != null && ShownBelow(t, root.transform) && text.color.a > 0 && !string.IsNullOrEmpty(text.text))
             {
                 string at = Host.PathOf(t);
                 Console.WriteLine("  " + (at.StartsWith("Canvas/") ? at.Substring(7) : at) + ": " + text.text.Replace("\n", "\\n"));
             }
         }
         foreach (var p in Host.Playing()) Console.WriteLine("  playing " + p);
+    }
+
+    static bool ShownBelow(Transform t, Transform root)
+    {
+        for (; t != root; t = t.parent) if (!t.gameObject.activeSelf) return false;
+        return true;
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine's object model: Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform and RectTransform, with Unity's null semantics, lifecycle and the
-// blank-scene rule of DESIGN.md (Find, GetChild and GetComponent add what the scene would hold).
+// blank-scene rule: the scene holds only what the start places, so Find, GetChild and
+// GetComponent add a blank object or component where the missing scene would hold one, and Find
+// gives Unity's null when the name exists deeper below than the path says.
 using System;
 using System.Collections;
 using System.Collections.Generic;
