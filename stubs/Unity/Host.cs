@@ -290,7 +290,7 @@ namespace UnityStandIn
             object[] args = ps.Length == 0 ? null : new[] { withArg ? arg : (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) };
             try { m.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-            catch (ArgumentException e) { Debug.LogError("Failed to call function " + name + " of class " + b.GetType().Name + ": " + e.Message); }
+            catch (Exception e) when (e is ArgumentException || e is TargetParameterCountException) { Debug.LogError("Failed to call function " + name + " of class " + b.GetType().Name + ": " + e.Message); }
         }
 
         internal static void SendTo(MonoBehaviour b, string method, object arg)
