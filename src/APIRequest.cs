@@ -172,6 +172,7 @@ static string shareChannel = null;
 
     public void Cancel()
     {
+        if (request == null) return;
         request.Abort();
         request.Dispose();
     }
@@ -313,17 +314,20 @@ static string shareChannel = null;
         }
 
 
-        // Empty text ends here without calling the callback, so callers get no notice of an empty
-        // response.
+        // Empty text can't be deciphered or parsed, so the callback hears of it as a failure.
         if (string.IsNullOrEmpty(text))
         {
+            if (this.onResponseCallback != null)
+            {
+                this.onResponseCallback(this, false, text);
+            }
             return;
         }
 
 
         // This reverses the steps in Send: URL-decode first, then decipher. Local error messages
-        // are plain text and stay as they are.
-        if (request.State == HTTPRequestStates.Finished)
+        // and the bodies of failed statuses are plain text and stay as they are.
+        if (success)
         {
             text = (HttpUtility.UrlDecode(text));
             text = EncryptDecipherTool.Decipher(text);
@@ -453,6 +457,11 @@ static string shareChannel = null;
                 }
             }
         }
+        else if (File.Exists(savePath))
+        {
+            // Fragments are appended, so the old file goes first.
+            File.Delete(savePath);
+        }
 
 
         this.request = new HTTPRequest(new Uri(url), OnDownloadingCallback);
@@ -517,6 +526,18 @@ static string shareChannel = null;
                         // path.
                         this.onDownloadCompleteCallback(this, false, response.StatusCode, "Finished but Is not StreamingFinished");
                     }
+                }
+            }
+            else
+            {
+                // The error body was written as it streamed in; it is no download.
+                if (File.Exists(this.downloadSavePath))
+                {
+                    File.Delete(this.downloadSavePath);
+                }
+                if (this.onDownloadCompleteCallback != null)
+                {
+                    this.onDownloadCompleteCallback(this, false, response.StatusCode, "Finished but Is not Success");
                 }
             }
         }

@@ -57,7 +57,7 @@ public class AudioManager : MonoSingleton<AudioManager>
     public void PlayMp3(string mp3Url)
     {
         _audioSource.loop = true;
-        if (_audioSource.clip != null)
+        if (_audioSource.clip != null && !cachedAudioClip.ContainsValue(_audioSource.clip))
         {
             Destroy(_audioSource.clip);
         }
@@ -82,7 +82,7 @@ public class AudioManager : MonoSingleton<AudioManager>
     /// <param name="mp3Url"></param>
     public void PlayAnswerMdMp3(string mp3Url)
     {
-        if (_audioSource.clip != null)
+        if (_audioSource.clip != null && !cachedAudioClip.ContainsValue(_audioSource.clip))
         {
             Destroy(_audioSource.clip);
         }
@@ -102,10 +102,8 @@ public class AudioManager : MonoSingleton<AudioManager>
     {
         string file_url = UtilTools.getLastPath(mp3Url);
         string toFilepath = audioPath + file_url;
-        if (System.IO.File.Exists(toFilepath))
-        {
-            StopAllCoroutines();
-        }
+        // A song still downloading would start playing after the stop.
+        StopAllCoroutines();
         if (_audioSource.isPlaying)
         {
             _audioSource.Stop();
@@ -163,6 +161,7 @@ public class AudioManager : MonoSingleton<AudioManager>
             if (_audioSource != null)
             {
                 _audioSource.clip = www.GetAudioClip();
+                _audioSource.loop = false;
                 _audioSource.Play();
                 cachedAudioClip[effectType] = _audioSource.clip;
             }
@@ -203,6 +202,7 @@ public class AudioManager : MonoSingleton<AudioManager>
                 onMp3PlayErr();
             }
         }
+        www.Dispose();
     }
 
     IEnumerator loadPlayLocalAudio(string mp3Url)

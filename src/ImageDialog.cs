@@ -23,8 +23,9 @@ public class ImageDialog : MonoSingleton<ImageDialog>
         transform.GetChild(1).GetComponent<Text>().DOFade(1, 0.2f);
         transform.GetChild(2).GetComponent<Text>().DOFade(1, 0.2f);
         text.text = str;
-        // Each call starts its own two-second timer, so a second Show within that window is faded
-        // out by the first timer.
+        // A second Show within two seconds restarts the timer, so the newer notice stays its two
+        // seconds.
+        StopAllCoroutines();
         StartCoroutine(Hide());
     }
 

@@ -37,7 +37,8 @@ public class ImageLoader : Singleton<ImageLoader>
             if (url.IndexOf("?") != -1)
             {
                 string filePath = url.Split('?')[0];
-                string fileName = filePath.Substring(filePath.LastIndexOf("/") + 1);
+                // Named by the whole path, as two folders may hold a file of the same name.
+                string fileName = UtilTools.md5String(filePath);
                 string filePathPost = "imgs";
 
                 string f = Application.persistentDataPath + "/" + filePathPost;
@@ -96,7 +97,7 @@ public class ImageLoader : Singleton<ImageLoader>
             return;
         }
         //在线图片
-        if (!url.StartsWith("http") && !File.Exists(url) && !forceNoUseCache)
+        if (!url.StartsWith("http") && !File.Exists(url))
         {
             return;
         }
@@ -142,7 +143,8 @@ public class ImageLoader : Singleton<ImageLoader>
                 if (url.IndexOf("?") != -1)
                 {
                     string filePath = url.Split('?')[0];
-                    string fileName = filePath.Substring(filePath.LastIndexOf("/") + 1);
+                    // Named by the whole path, as two folders may hold a file of the same name.
+                    string fileName = UtilTools.md5String(filePath);
                     string filePathPost = "imgs";
 
                     string f = Application.persistentDataPath + "/" + filePathPost;
@@ -192,6 +194,7 @@ public class ImageLoader : Singleton<ImageLoader>
             //清除非网络图片
             if (!item.Key.StartsWith("http"))
             {
+                UnityEngine.Object.DestroyImmediate(item.Value.texture);
                 UnityEngine.Object.DestroyImmediate(item.Value);
                 removelist.Add(item.Key);
             }

@@ -30,10 +30,14 @@ public class UIAdaptive : MonoBehaviour
         float currentAspect = real_width / real_height;
 
         // For a screen narrower than 1334:750 (about 1.78), e.g. 4:3 at 1.33, adjustor becomes
-        // 1.78 / 1.33 ≈ 1.33. Wider screens leave it unchanged.
+        // 1.78 / 1.33 ≈ 1.33. Wider screens set it to 0.
         if (currentAspect < standardAspect)
         {
             adjustor = standardAspect / currentAspect;
+        }
+        else
+        {
+            adjustor = 0;
         }
 
         // The CanvasScaler must sit on the root object.

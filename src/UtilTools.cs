@@ -647,7 +647,7 @@ public class UtilTools
         {
             // FileMode.Open throws when the file is missing, and that error is rethrown below with
             // only its message.
-            FileStream fs = new FileStream(file, System.IO.FileMode.Open);
+            FileStream fs = new FileStream(file, System.IO.FileMode.Open, FileAccess.Read);
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(fs);    //验证文件是否合法
             fs.Close();
@@ -915,9 +915,10 @@ public class UtilTools
     {
         //frame 4 bytes
         int LENGTH32K = bytes.Length;
-        float[] bytes16k = new float[LENGTH32K / 2];
+        float[] bytes16k = new float[(LENGTH32K + 1) / 2];
         int j = 0;
-        // Keeps the even-index samples and halves the count, so 32 samples become 16.
+        // Keeps the even-index samples and halves the count, so 32 samples become 16 and 33
+        // become 17.
         for (int i = 0; i < LENGTH32K; i += 2)
         {//取偶数
             bytes16k[j++] = bytes[i];

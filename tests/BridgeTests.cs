@@ -125,6 +125,11 @@ public class BridgeTests
         Assert.Equal(10, new FileInfo(Path.Combine(Application.temporaryCachePath, "audios", "song7.mp3")).Length);
         audio.StopMp3(song);
         Assert.False(audio._audioSource.isPlaying);
+        string other = song.Replace("song7", "song8");
+        audio.PlayMp3(other);
+        audio.StopMp3(other);
+        game.Settle();
+        Assert.False(audio._audioSource.isPlaying);
 
         game.Server.Dispose();
         audio.PlayMp3(song);
@@ -135,11 +140,17 @@ public class BridgeTests
         audio.PlayOpenSound();
         game.Settle();
         Assert.Equal("Open", audio._audioSource.clip.name);
+        Assert.False(audio._audioSource.loop);
         audio.StopMp3(song);
         audio.PlayRightSound();
         game.Settle();
         Assert.Equal("Right", audio._audioSource.clip.name);
         Assert.True(audio._audioSource.isPlaying);
+        audio.PlayMp3(song);
+        game.Settle();
+        audio.StopMp3(song);
+        audio.PlayRightSound();
+        Assert.Equal("[sound] once Right", Host.Logs.Last());
     }
 
     static (bool ok, string text) Call(Func<APIRequest.APIResponseCallback, object> send)
@@ -201,6 +212,15 @@ public class BridgeTests
         Assert.Equal((true, 200, path), done);
         Assert.Equal(1f, progress.Last());
         Assert.Equal(new byte[] { (byte)'I', (byte)'D', (byte)'3', 3, 0, 0, 0, 0, 0, 0 }, File.ReadAllBytes(path));
+        APIRequest.Create().DownloadFile(url, path, null, (r, ok, code, p) => done = (ok, code, p), true);
+        Assert.True(Host.RunUntilIdle());
+        Assert.Equal(10, new FileInfo(path).Length);
+
+        string missing = Path.Combine(Application.temporaryCachePath, "none.mp3");
+        APIRequest.Create().DownloadFile(url.Replace("song4", "none"), missing, null, (r, ok, code, p) => done = (ok, code, p));
+        Assert.True(Host.RunUntilIdle());
+        Assert.Equal((false, 404), (done.ok, done.code));
+        Assert.False(File.Exists(missing));
 
         string tmp = path + ".part.tmp";
         File.WriteAllText(tmp, "stale");
@@ -246,6 +266,16 @@ public class BridgeTests
         got = Call(cb => APIRequest.Create(silentBase).SetTimeOut(0.3).Send(BestHTTP.HTTPMethods.Get, "core/a", new Dictionary<string, string>(), cb));
         Assert.Equal((false, "Time Out!"), got);
         silent.Stop();
+        var empty = new HttpListener();
+        empty.Prefixes.Add(silentBase.Replace("game/", ""));
+        empty.Start();
+        empty.GetContextAsync().ContinueWith(t => t.Result.Response.Close());
+        got = Call(cb => APIRequest.Create(silentBase).Send(BestHTTP.HTTPMethods.Get, "core/a", new Dictionary<string, string>(), cb));
+        empty.Stop();
+        Assert.Equal((false, ""), got);
+
+        got = Call(cb => APIRequest.Create().Send(BestHTTP.HTTPMethods.Get, "none", new Dictionary<string, string>(), cb));
+        Assert.Equal((false, "not found"), got);
 
         game.Server.Dispose();
         got = Call(cb => APIRequest.Create().Send(BestHTTP.HTTPMethods.Get, "core/a", new Dictionary<string, string>(), cb));
@@ -271,7 +301,12 @@ public class BridgeTests
         Assert.True(Host.RunUntilIdle());
         ImageLoader.Instance.LoadImage(root + "avatar7.png?v=1", first);
         Assert.True(Host.RunUntilIdle());
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "imgs", "avatar7.png")));
+        var missing = new GameObject("f").AddComponent<Image>();
+        ImageLoader.Instance.LoadImage(root.Replace("files", "gone") + "avatar7.png?v=1", missing);
+        Assert.True(Host.RunUntilIdle());
+        Assert.Null(missing.sprite);
+        string avatar7 = Path.Combine(Application.persistentDataPath, "imgs", UtilTools.md5String(root + "avatar7.png"));
+        Assert.True(File.Exists(avatar7));
 
         game.Server.Dispose();
         ImageLoader.Instance.LoadImage(root + "avatar6.png", second);
@@ -288,7 +323,7 @@ public class BridgeTests
         Assert.NotSame(third.sprite, fourth.sprite);
         ImageLoader.Instance.LoadImage(root + "avatar5.png", fourth);
         Assert.Same(avatar5, fourth.sprite);
-        File.Delete(Path.Combine(Application.persistentDataPath, "imgs", "avatar7.png"));
+        File.Delete(avatar7);
         fourth = new GameObject("e").AddComponent<Image>();
         ImageLoader.Instance.LoadImage(root + "avatar7.png?v=5", fourth);
         Assert.True(Host.RunUntilIdle());

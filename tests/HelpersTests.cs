@@ -28,6 +28,9 @@ public class HelpersTests
             Assert.Equal(1000.5f, adaptive.GetRealScaleResolution().y, 1);
             adaptive.SetCanvasMatchModel(0.5f);
             Assert.Equal(0.5f, Scene.Canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);
+            Screen.SetResolution(2340, 1080, true);
+            adaptive.Adaptive();
+            Assert.Equal(1f, Scene.Canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);
         }
     }
 
@@ -89,6 +92,7 @@ public class HelpersTests
         Assert.Equal(new short[] { 2, 3 }, UtilTools.SplitArray(new short[] { 1, 2, 3, 4 }, 1, 2));
         Assert.Throws<Exception>(() => UtilTools.SplitArray(new short[] { 1 }, 0, 3));
         Assert.Equal(new[] { 1f, 3f }, UtilTools.convert32to16k(new[] { 1f, 2f, 3f, 4f }));
+        Assert.Equal(new[] { 1f, 3f, 5f }, UtilTools.convert32to16k(new[] { 1f, 2f, 3f, 4f, 5f }));
         Assert.Equal("[1,2,]", UtilTools.listToString(new List<int> { 1, 2 }));
         Assert.Equal("[]", UtilTools.arrToString(new int[0]));
 

@@ -101,7 +101,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip oneShot)
         {
             Console.WriteLine("[sound] play once " + (oneShot == null ? "nothing" : oneShot.name) + " on " + gameObject.name);
-            lock (Host.Logs) Host.Logs.Add("[sound] once " + oneShot?.name);
+            lock (Host.Logs) Host.Logs.Add("[sound] once " + (oneShot == null ? "nothing" : oneShot.name));
         }
         public void Stop()
         {
