@@ -65,7 +65,8 @@ public class EveryDayRedBagPanel : MonoBehaviour
 					_firstBagTrans.gameObject.SetActive(true);
 					_firstBagTrans.GetChild(1).GetChild(2).GetComponent<Button>().onClick.RemoveListener(OnClickOpen);
 					_firstBagTrans.GetChild(1).GetChild(2).GetComponent<Button>().onClick.AddListener(OnClickOpen);
-					_firstBagTrans.GetChild(1).GetChild(2).transform.DOScale(1.1f, 0.5f).SetLoops(-1, LoopType.Yoyo);
+					if (!DOTween.IsTweening(_firstBagTrans.GetChild(1).GetChild(2).transform))
+						_firstBagTrans.GetChild(1).GetChild(2).transform.DOScale(1.1f, 0.5f).SetLoops(-1, LoopType.Yoyo);
 				}
 				else
 				{
@@ -287,7 +288,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 		MonoSingleton<EventManager>.Instance.Send("refresh");
 		
 		gameObject.SetActive(false);
-		if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy)
+		if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy && mainPanel.Instance.songQueue.Count > 0)
 		{
 			MonoSingleton<AudioManager>.Instance.PlayMp3(mainPanel.Instance.songQueue.Peek());
 		}
@@ -326,7 +327,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 						{
 							MonoSingleton<DialogPanel>.Instance.showDialog(json["message"]);
 							gameObject.SetActive(false);
-							if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy)
+							if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy && mainPanel.Instance.songQueue.Count > 0)
 							{
 								MonoSingleton<AudioManager>.Instance.PlayMp3(mainPanel.Instance.songQueue.Peek());
 							}
@@ -380,7 +381,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 				{
 					MonoSingleton<DialogPanel>.Instance.showDialog(json["message"]);
 					gameObject.SetActive(false);
-					if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy)
+					if (transform.parent.Find("mainPanel").gameObject.activeInHierarchy && mainPanel.Instance.songQueue.Count > 0)
 					{
 						MonoSingleton<AudioManager>.Instance.PlayMp3(mainPanel.Instance.songQueue.Peek());
 					}

@@ -168,8 +168,8 @@ public class mainPanel : MonoBehaviour {
     #endregion
     #region 公共
     public void GetSong(string str = "1") {
-        // Only one getTi request runs at a time. isGet is cleared only in the success branch, so
-        // after a failed request every later call returns here.
+        // Only one getTi request runs at a time. isGet is cleared when its answer arrives, failed
+        // or not.
         if (isGet)
             return;
 
@@ -240,8 +240,8 @@ public class mainPanel : MonoBehaviour {
         // Each response carries the song after the current one, so the queues stay one song ahead
         // of playback.
         APIRequest.Create("").Send(HTTPMethods.Get, "gecai/getTi", parameters, (apiRequest, isSuccess, responseText) => {
+            isGet = false;
             if (isSuccess) {
-                isGet = false;
                 JSONNode data = JSON.Parse(responseText)["data"];
                 numberText.text = "第" + (string)data["curr_ti"] + "首";                          //表示猜第几首
                 rightCountText.text = "猜对歌曲数:" + (string)data["ok_ti"];                      //猜对歌曲数
@@ -357,7 +357,7 @@ public class mainPanel : MonoBehaviour {
                 JSONNode data = JSON.Parse(responseText)["data"];
                 cashText.text = (string)data["cash"] + "元";
                 // Review mode shows the local coin count; otherwise the server's gold is shown.
-                coinText.text = ApplicationData.Instance.Check == 1 ? ApplicationData.Instance.COIN.ToString() : data["gold"].ToString();
+                coinText.text = ApplicationData.Instance.Check == 1 ? ApplicationData.Instance.COIN.ToString() : (string)data["gold"];
                 // For example, jndu 3 and count 5 give tipsCount 2, slider 0.6 and text "3/5".
                 tipsCount = (int)data["count"] - (int)data["jndu"];
                 if (ApplicationData.Instance.Check == 1)
@@ -372,7 +372,8 @@ public class mainPanel : MonoBehaviour {
                     bagBtn.enabled = true;
                     if (ApplicationData.Instance.Check == 0) {
                         bagBtn.transform.GetChild(1).gameObject.SetActive(true);
-                        bagBtn.transform.GetChild(1).DOLocalMoveY(55, 0.5f).SetLoops(-1);
+                        if (!DOTween.IsTweening(bagBtn.transform.GetChild(1)))
+                            bagBtn.transform.GetChild(1).DOLocalMoveY(55, 0.5f).SetLoops(-1);
                     }
                 }
                 else {

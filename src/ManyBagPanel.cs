@@ -65,7 +65,7 @@ public class ManyBagPanel : MonoBehaviour
                     var json = JSON.Parse(responseText);
                     JSONNode data = json["data"];
                     cashText.text = (string)data["cash"] + "元";
-                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : data["gold"].ToString();
+                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : (string)data["gold"];
                 }
                 else
                 {
@@ -87,7 +87,7 @@ public class ManyBagPanel : MonoBehaviour
                     var json = JSON.Parse(responseText);
                     JSONNode data = json["data"];
                     cashText.text = (string)data["cash"] + "元";
-                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : data["gold"].ToString();
+                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : (string)data["gold"];
                     index = LevelToIndex((int)data["ok_num"]);
                     if (index == 0)
                     {
@@ -275,6 +275,7 @@ public class ManyBagPanel : MonoBehaviour
                         }
                         else
                         {
+                            _bagTrans.GetChild(index).GetChild(1).GetChild(2).GetComponent<Text>().color = colors[0];
                             _bagTrans.GetChild(index).GetChild(1).GetChild(2).GetComponent<Text>().text = "点击翻倍";
                             _bagTrans.GetChild(index).GetChild(1).GetComponent<Button>().onClick.RemoveAllListeners();
                             _bagTrans.GetChild(index).GetChild(1).GetComponent<Button>().onClick.AddListener(() =>
@@ -282,7 +283,6 @@ public class ManyBagPanel : MonoBehaviour
                                     OnClickDouble(index);
                                 });
                         }
-                        _bagTrans.GetChild(index).GetChild(1).GetChild(2).GetComponent<Text>().color = colors[0];
                         refresh();
                     }
                     else
@@ -425,7 +425,7 @@ public class ManyBagPanel : MonoBehaviour
                     var json = JSON.Parse(responseText);
                     JSONNode data = json["data"];
                     cashText.text = (string)data["cash"] + "元";
-                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : data["gold"].ToString();
+                    coinText.text = Singleton<ApplicationData>.Instance.Check == 1 ? Singleton<ApplicationData>.Instance.COIN.ToString() : (string)data["gold"];
                 }
                 else
                 {

@@ -155,10 +155,10 @@ public class TenBagPanel : MonoBehaviour
         }
         else
         {
-            openTime = 5;
-            Singleton<ApplicationData>.Instance.tenBagStates = 1;
             if (!istimeOut)
             {
+                openTime = 5;
+                Singleton<ApplicationData>.Instance.tenBagStates = 1;
                 Init();
                 istimeOut = true;
             }
@@ -492,6 +492,8 @@ public class TenBagPanel : MonoBehaviour
     {
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         inviteObj.SetActive(true);
+        yaoqingTrans.DOKill();
+        yaoqingTrans1.DOKill();
         yaoqingTrans.DOLocalMoveY(0,0);
         yaoqingTrans.DOLocalMoveY(744, 20).SetLoops(-1).SetEase(Ease.Linear);
         yaoqingTrans1.DOLocalMoveY(0, 0);

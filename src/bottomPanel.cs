@@ -33,7 +33,9 @@ public class bottomPanel : MonoSingleton<bottomPanel>
 
     public void GotoOtherPanel(int index)
     {
-        MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
+        // A change of tab plays the click in OnVauleChange.
+        if (curSelectIndex == index - 1)
+            MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         transform.GetChild(index - 1).GetComponent<Toggle>().isOn = true;
         if (index == 2 || index == 3 || index == 4)
         {

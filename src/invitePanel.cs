@@ -46,6 +46,8 @@ public class invitePanel : MonoBehaviour
     float count;
 
     private string lasttype;
+    /// <summary>The tab whose list was asked for last.</summary>
+    private string requesttype;
 
     // Start is called before the first frame update
     void Start()
@@ -319,7 +321,8 @@ public class invitePanel : MonoBehaviour
         _teamObj.SetActive(true);
 
         // lasttype is set only inside a successful response. A failed request can therefore be
-        // retried, and two quick clicks before a reply both fetch.
+        // retried, and two quick clicks before a reply both fetch; only the later answer fills
+        // the list.
         if (type == lasttype)
         {
             return;
@@ -346,8 +349,14 @@ public class invitePanel : MonoBehaviour
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("uid", ApplicationData.Instance.UID);
         dic.Add("type", type);
+        requesttype = type;
         APIRequest.Create("")
              .Send(BestHTTP.HTTPMethods.Get, "share/share_list", dic, (apiRequest, isSuccess, responseText) => {
+                 // The answer for a tab left before it came is dropped.
+                 if (type != requesttype)
+                 {
+                     return;
+                 }
                  if (isSuccess)
                  {
                      var jsonNode = SimpleJSON.JSON.Parse(responseText);

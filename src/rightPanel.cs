@@ -80,6 +80,9 @@ public class rightPanel : MonoBehaviour
 
     void InitApi()
     {
+        // This round's values come with the answer; a failed one leaves none from the last round.
+        redCount = 0;
+        double_id = "";
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", dic, (apiRequest, isSuccess, responseText) =>

@@ -149,6 +149,12 @@ public class tixianPanel : MonoBehaviour
 	/// </summary>
 	private float selectCount;
 
+	/// <summary>
+	/// The amount OnClickSure withdraws: selectCount from OnClickTixian, drawCount from
+	/// OnClickTixian1.
+	/// </summary>
+	private float sureCount;
+
 	private int needVideoCount;
 
 	private int hasVideoCount;
@@ -689,6 +695,8 @@ public class tixianPanel : MonoBehaviour
 		};
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/chou", toDraw, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
+			// Without a matching box no animation runs to clear the flag.
+			isdrawing = false;
 			if (isSuccess)
 			{
 				JSONNode jSONNode = JSON.Parse(responseText)["data"];
@@ -701,6 +709,7 @@ public class tixianPanel : MonoBehaviour
 				{
 					if (int.Parse(boxList[i].name) == jSONNode["kill"].AsInt)
 					{
+						isdrawing = true;
 						StartCoroutine(Move(i + 1));
 					}
 				}
@@ -895,6 +904,7 @@ public class tixianPanel : MonoBehaviour
 	private void OnClickTixian(string str)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
+		sureCount = selectCount;
 		if (Singleton<ApplicationData>.Instance.isLogin == 0)
 		{
 			// After login the callback only marks the player as logged in and refreshes. The
@@ -1035,6 +1045,7 @@ public class tixianPanel : MonoBehaviour
 	private void OnClickTixian1(string str)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
+		sureCount = Singleton<ApplicationData>.Instance.drawCount;
 		if (Singleton<ApplicationData>.Instance.isLogin == 0)
 		{
 			NativeHelper.OnWeChatLogin();
@@ -1200,7 +1211,7 @@ public class tixianPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Withdraws selectCount. On success it closes both withdrawal dialogs, refreshes, and shows
+	/// Withdraws sureCount. On success it closes both withdrawal dialogs, refreshes, and shows
 	/// the server message.
 	/// </summary>
 	public void OnClickSure()
@@ -1210,7 +1221,7 @@ public class tixianPanel : MonoBehaviour
 		{
 			{ "uid", Singleton<ApplicationData>.Instance.UID }
 		};
-		toSuccess.Add("num", selectCount.ToString());
+		toSuccess.Add("num", sureCount.ToString());
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/fetch", toSuccess, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
 			JSONNode jSONNode = JSON.Parse(responseText);

@@ -159,6 +159,15 @@ public class QuizTests
             mainPanel.Instance.GetSong();
             game.Settle();
             Assert.Equal(2, game.Sent("gecai/getTi").Count);
+
+            var data = game.Server.Answer("gecai/getTi")["data"].DeepClone();
+            game.Server.Answer("gecai/getTi")["data"] = null;
+            mainPanel.Instance.GetSong();
+            game.Settle();
+            game.Server.Answer("gecai/getTi")["data"] = data;
+            mainPanel.Instance.GetSong();
+            game.Settle();
+            Assert.Equal(4, game.Sent("gecai/getTi").Count);
         }
     }
 

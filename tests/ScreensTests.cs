@@ -468,15 +468,20 @@ public class ScreensTests
         Assert.Equal(0.5f, Game.Data.drawCount);
         Assert.Equal(game.Object("tixianPanel/draw/grid/5").transform.localPosition, game.Object("tixianPanel/draw/grid/mask").transform.localPosition);
 
+        game.Answer("tuixy/share_info", "already", 3);
         game.Click("tixianPanel/drawchangce/tiixan");
         Assert.Equal("0.5", game.Last("tuixy/share_info")["v"]);
         Assert.Equal("1", game.Last("tuixy/share_info")["is_chou"]);
+        game.Click("tixianPanel/tixian/Image/Button");
+        Assert.Equal("0.5", game.Last("tuixy/fetch")["num"]);
 
-        game.Click("tixianPanel/tixian/Image/close");
-        game.Answer("gecai/chou", "kill", 2);
+        game.Answer("gecai/chou", "kill", 9);
         game.Click(Tx + "/tixianChanceItem/0/2");
         game.Click("tixianPanel/draw/grid/draw");
+        game.Answer("gecai/chou", "kill", 2);
+        game.Click("tixianPanel/draw/grid/draw");
         game.Wait(8);
+        Assert.Equal(3, game.Sent("gecai/chou").Count);
         Assert.Single(game.Videos("13"));
         Assert.True(game.Active("tixianPanel/drawcoin"));
         Assert.Equal("+0.5", game.Text("tixianPanel/drawcoin/count"));

@@ -107,11 +107,24 @@ namespace DG.Tweening
             catch (Exception e) { Debug.LogException(e); }
         }
 
+        internal static List<Tween> Alive(object target)
+        {
+            return tweens.Concat(added).Where(t => !t.killed && ReferenceEquals(t.target, target)).ToList();
+        }
+
         internal static int CompleteAll(UnityEngine.Object target)
         {
-            var list = tweens.Concat(added).Where(t => !t.killed && ReferenceEquals(t.target, target)).ToList();
+            var list = Alive(target);
             foreach (var t in list) Complete(t);
             return list.Count;
+        }
+    }
+
+    public static class DOTween
+    {
+        public static bool IsTweening(object targetOrId)
+        {
+            return TweenManager.Alive(targetOrId).Count > 0;
         }
     }
 
@@ -161,6 +174,14 @@ namespace DG.Tweening
                 c.a = v[0];
                 target.color = c;
             }, new[] { endValue }, duration);
+        }
+
+        /// <summary>Kills every tween of the target where it stands; returns how many.</summary>
+        public static int DOKill(this Component target)
+        {
+            var list = TweenManager.Alive(target);
+            foreach (var t in list) t.killed = true;
+            return list.Count;
         }
 
         /// <summary>Completes every tween of the target at once; returns how many.</summary>
