@@ -317,11 +317,7 @@ static string shareChannel = null;
         // Empty text can't be deciphered or parsed, so the callback hears of it as a failure.
         if (string.IsNullOrEmpty(text))
         {
-            if (this.onResponseCallback != null)
-            {
-                this.onResponseCallback(this, false, text);
-            }
-            return;
+            success = false;
         }
 
 
