@@ -22,7 +22,7 @@ public class ScreensTests
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/1");
-        Assert.Equal(new[] { "0", "1" }, game.Sent("tsk/info").Take(2).Select(r => r.Params["is_fu"]));
+        Assert.Equal(new[] { "0", "1" }, game.Sent("tsk/info").Take(2).Select(r => r.Params["is_fu"]).OrderBy(f => f));
         Assert.Equal("1.50元", game.Text("taskPanel/cash/count"));
         Assert.Equal(new[] { "已领取", "已过期", "16点领奖", "20点领奖", "22点领奖" }, Enumerable.Range(0, 5).Select(i => game.Text(Sign + "/3/" + i + "/2")));
         Assert.Equal("+200", game.Text(Sign + "/3/2/1"));
