@@ -151,7 +151,7 @@ public class tixianPanel : MonoBehaviour
 
 	/// <summary>
 	/// The amount OnClickSure withdraws: selectCount from OnClickTixian, drawCount from
-	/// OnClickTixian1.
+	/// OnClickDrawTixian.
 	/// </summary>
 	private float sureCount;
 
@@ -192,64 +192,64 @@ public class tixianPanel : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		recordBtn = base.transform.Find("Scroll View/Viewport/Content/middle/record").GetComponent<Button>();
-		tixianBtn = base.transform.Find("Scroll View/Viewport/Content/middle/tixian").GetComponent<Button>();
-		inviteBtn = base.transform.Find("Scroll View/Viewport/Content/title/share").GetComponent<Button>();
-		recordCloseBtn = base.transform.Find("record/Image/close").GetComponent<Button>();
-		tixianCloseBtn = base.transform.Find("tixian/Image/close").GetComponent<Button>();
-		sureBtn = base.transform.Find("tixian/Image/Button").GetComponent<Button>();
-		tixianCloseBtn2 = base.transform.Find("tixian1/Image/close").GetComponent<Button>();
-		playBtn = base.transform.Find("tixian1/Image/Button").GetComponent<Button>();
-		tixianCloseBtn3 = base.transform.Find("tixian2/Image/close").GetComponent<Button>();
-		tixianBtn3 = base.transform.Find("tixian2/Image/Button").GetComponent<Button>();
-		desText3 = base.transform.Find("tixian2/Image/Text (3)").GetComponent<Text>();
-		tixianCountText2 = base.transform.Find("tixian2/Image/count").GetComponent<Text>();
-		drawObj = base.transform.Find("draw").gameObject;
-		drawBtn = base.transform.Find("draw/grid/draw").GetComponent<Button>();
-		drawCloseBtn = base.transform.Find("draw/close").GetComponent<Button>();
-		settingBtn = base.transform.Find("Scroll View/Viewport/Content/title/setting").GetComponent<Button>();
-		moneyText = base.transform.Find("Scroll View/Viewport/Content/top/cash").GetComponent<Text>();
-		coinText = base.transform.Find("Scroll View/Viewport/Content/top/coin").GetComponent<Text>();
-		convertBtn = base.transform.Find("Scroll View/Viewport/Content/top/convert").GetComponent<Button>();
-		convertObj = base.transform.Find("convert").gameObject;
-		convertCountText = base.transform.Find("convert/count").GetComponent<Text>();
-		sureConvertBtn = base.transform.Find("convert/sure").GetComponent<Button>();
-		convertCloseBtn = base.transform.Find("convert/close").GetComponent<Button>();
-		tipsText = base.transform.Find("tixian/Image/Text (3)").GetComponent<Text>();
-		btnTipsImage = base.transform.Find("tixian/Image/Button").GetComponent<Image>();
-		tixianCountText = base.transform.Find("tixian/Image/count").GetComponent<Text>();
-		tixianCountText1 = base.transform.Find("tixian1/Image/count").GetComponent<Text>();
-		desText = base.transform.Find("tixian1/Image/Text (2)").GetComponent<Text>();
-		tipsObj = base.transform.Find("tips").gameObject;
-		tipsCloseBtn = base.transform.Find("tips/close").GetComponent<Button>();
-		continueBtn = base.transform.Find("tips/continue").GetComponent<Button>();
-		haichaText = base.transform.Find("tips/count").GetComponent<Text>();
-		drawChanceObj = base.transform.Find("drawchangce").gameObject;
-		drawCoinObj = base.transform.Find("drawcoin").gameObject;
-		settingObj = base.transform.Find("setting").gameObject;
-		drawChanceCloseBtn = base.transform.Find("drawchangce/close").GetComponent<Button>();
-		drawChanceCounttext = base.transform.Find("drawchangce/count").GetComponent<Text>();
-		drawChanceWaitbtn = base.transform.Find("drawchangce/wait").GetComponent<Button>();
-		drawChanceTixianBtn = base.transform.Find("drawchangce/tiixan").GetComponent<Button>();
-		drawCoinCloseBtn = base.transform.Find("drawcoin/close").GetComponent<Button>();
-		drawCoinCountText = base.transform.Find("drawcoin/count").GetComponent<Text>();
-		drawCoinGetBtn = base.transform.Find("drawcoin/get").GetComponent<Button>();
-		settingBackBtn = base.transform.Find("setting/close").GetComponent<Button>();
-		avatarImg = base.transform.Find("setting/Image/1/Image/avatar").GetComponent<Image>();
-		nameText = base.transform.Find("setting/Image/2/name").GetComponent<Text>();
-		IDText = base.transform.Find("setting/Image/3/id").GetComponent<Text>();
-		xieyiBtn = base.transform.Find("setting/Image/4/xieyi").GetComponent<Button>();
-		yinsiBtn = base.transform.Find("setting/Image/5/yinsi").GetComponent<Button>();
-		drawTimeText = base.transform.Find("draw/time").GetComponent<Text>();
+		recordBtn = transform.Find("Scroll View/Viewport/Content/middle/record").GetComponent<Button>();
+		tixianBtn = transform.Find("Scroll View/Viewport/Content/middle/tixian").GetComponent<Button>();
+		inviteBtn = transform.Find("Scroll View/Viewport/Content/title/share").GetComponent<Button>();
+		recordCloseBtn = transform.Find("record/Image/close").GetComponent<Button>();
+		tixianCloseBtn = transform.Find("tixian/Image/close").GetComponent<Button>();
+		sureBtn = transform.Find("tixian/Image/Button").GetComponent<Button>();
+		tixianCloseBtn2 = transform.Find("tixian1/Image/close").GetComponent<Button>();
+		playBtn = transform.Find("tixian1/Image/Button").GetComponent<Button>();
+		tixianCloseBtn3 = transform.Find("tixian2/Image/close").GetComponent<Button>();
+		tixianBtn3 = transform.Find("tixian2/Image/Button").GetComponent<Button>();
+		desText3 = transform.Find("tixian2/Image/Text (3)").GetComponent<Text>();
+		tixianCountText2 = transform.Find("tixian2/Image/count").GetComponent<Text>();
+		drawObj = transform.Find("draw").gameObject;
+		drawBtn = transform.Find("draw/grid/draw").GetComponent<Button>();
+		drawCloseBtn = transform.Find("draw/close").GetComponent<Button>();
+		settingBtn = transform.Find("Scroll View/Viewport/Content/title/setting").GetComponent<Button>();
+		moneyText = transform.Find("Scroll View/Viewport/Content/top/cash").GetComponent<Text>();
+		coinText = transform.Find("Scroll View/Viewport/Content/top/coin").GetComponent<Text>();
+		convertBtn = transform.Find("Scroll View/Viewport/Content/top/convert").GetComponent<Button>();
+		convertObj = transform.Find("convert").gameObject;
+		convertCountText = transform.Find("convert/count").GetComponent<Text>();
+		sureConvertBtn = transform.Find("convert/sure").GetComponent<Button>();
+		convertCloseBtn = transform.Find("convert/close").GetComponent<Button>();
+		tipsText = transform.Find("tixian/Image/Text (3)").GetComponent<Text>();
+		btnTipsImage = transform.Find("tixian/Image/Button").GetComponent<Image>();
+		tixianCountText = transform.Find("tixian/Image/count").GetComponent<Text>();
+		tixianCountText1 = transform.Find("tixian1/Image/count").GetComponent<Text>();
+		desText = transform.Find("tixian1/Image/Text (2)").GetComponent<Text>();
+		tipsObj = transform.Find("tips").gameObject;
+		tipsCloseBtn = transform.Find("tips/close").GetComponent<Button>();
+		continueBtn = transform.Find("tips/continue").GetComponent<Button>();
+		haichaText = transform.Find("tips/count").GetComponent<Text>();
+		drawChanceObj = transform.Find("drawchangce").gameObject;
+		drawCoinObj = transform.Find("drawcoin").gameObject;
+		settingObj = transform.Find("setting").gameObject;
+		drawChanceCloseBtn = transform.Find("drawchangce/close").GetComponent<Button>();
+		drawChanceCounttext = transform.Find("drawchangce/count").GetComponent<Text>();
+		drawChanceWaitbtn = transform.Find("drawchangce/wait").GetComponent<Button>();
+		drawChanceTixianBtn = transform.Find("drawchangce/tiixan").GetComponent<Button>();
+		drawCoinCloseBtn = transform.Find("drawcoin/close").GetComponent<Button>();
+		drawCoinCountText = transform.Find("drawcoin/count").GetComponent<Text>();
+		drawCoinGetBtn = transform.Find("drawcoin/get").GetComponent<Button>();
+		settingBackBtn = transform.Find("setting/close").GetComponent<Button>();
+		avatarImg = transform.Find("setting/Image/1/Image/avatar").GetComponent<Image>();
+		nameText = transform.Find("setting/Image/2/name").GetComponent<Text>();
+		IDText = transform.Find("setting/Image/3/id").GetComponent<Text>();
+		xieyiBtn = transform.Find("setting/Image/4/xieyi").GetComponent<Button>();
+		yinsiBtn = transform.Find("setting/Image/5/yinsi").GetComponent<Button>();
+		drawTimeText = transform.Find("draw/time").GetComponent<Text>();
 		recordItem = Resources.Load<GameObject>("Prefabs/Items/recordItem");
-		recordObj = base.transform.Find("record").gameObject;
-		tixianObj = base.transform.Find("tixian").gameObject;
-		tiXianObj2 = base.transform.Find("tixian1").gameObject;
-		tiXianObj3 = base.transform.Find("tixian2").gameObject;
-		nextObj = base.transform.Find("Scroll View/Viewport/Content/nextObj").gameObject;
-		tixianChanceItemObj = base.transform.Find("Scroll View/Viewport/Content/tixianChanceItem").gameObject;
-		contentTrans = base.transform.Find("record/Scroll View/Viewport/Content");
-		toggleTrans = base.transform.Find("Scroll View/Viewport/Content/middle/GameObject");
+		recordObj = transform.Find("record").gameObject;
+		tixianObj = transform.Find("tixian").gameObject;
+		tiXianObj2 = transform.Find("tixian1").gameObject;
+		tiXianObj3 = transform.Find("tixian2").gameObject;
+		nextObj = transform.Find("Scroll View/Viewport/Content/nextObj").gameObject;
+		tixianChanceItemObj = transform.Find("Scroll View/Viewport/Content/tixianChanceItem").gameObject;
+		contentTrans = transform.Find("record/Scroll View/Viewport/Content");
+		toggleTrans = transform.Find("Scroll View/Viewport/Content/middle/GameObject");
 		recordBtn.onClick.AddListener(OnClickRecord);
 		tixianBtn.onClick.AddListener(delegate
 		{
@@ -259,7 +259,7 @@ public class tixianPanel : MonoBehaviour
 		tixianCloseBtn.onClick.AddListener(OnClickTixianClose);
 		drawBtn.onClick.AddListener(OnClickDraw);
 		drawCloseBtn.onClick.AddListener(OnClickCloseDraw);
-		inviteBtn.onClick.AddListener(OnClickInvite1);
+		inviteBtn.onClick.AddListener(OnClickTitleInvite);
 		settingBtn.onClick.AddListener(delegate
 		{
 			MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
@@ -281,7 +281,7 @@ public class tixianPanel : MonoBehaviour
 		{
 			MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		});
-		drawChanceTixianBtn.onClick.AddListener(OnClickChanghTixian);
+		drawChanceTixianBtn.onClick.AddListener(OnClickChanceTixian);
 		continueBtn.onClick.AddListener(delegate
 		{
 			NativeHelper.OnShowBanner(false);
@@ -309,24 +309,24 @@ public class tixianPanel : MonoBehaviour
 				// Each video report sends its own type value, and the seed text starts with the
 				// same digits. 20 is used here, 12 for conversion, 13 for the draw and 14 for the
 				// withdrawal gate.
-				Dictionary<string, string> reportCount = new Dictionary<string, string>
+				Dictionary<string, string> videoDic = new Dictionary<string, string>
 				{
 					{ "uid", Singleton<ApplicationData>.Instance.UID },
 					{ "type", "20" },
 					{ "online_time", Singleton<ApplicationData>.Instance.Time.ToString() },
 					{ "kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString() }
 				};
-				int num2 = Random.Range(10, 100);
+				int rand = Random.Range(10, 100);
 				// The code has a six-digit random prefix, then EncryptString of the seed text,
-				// then the two-digit num2. Random.Range excludes its int upper bound, so the
-				// prefix is always six digits and the tail always two. num2 appears both inside
+				// then the two-digit rand. Random.Range excludes its int upper bound, so the
+				// prefix is always six digits and the tail always two. rand appears both inside
 				// the hashed text and in the tail.
-				reportCount.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb20" + num2 + Singleton<ApplicationData>.Instance.UID) + num2);
-				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", reportCount, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+				videoDic.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb20" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 				{
 					if (!isSuccess)
 					{
-						Debug.LogError($"APIRquest Error");
+						Debug.LogError("APIRquest Error");
 					}
 				}, null);
 
@@ -399,7 +399,7 @@ public class tixianPanel : MonoBehaviour
 			Toggle tog = toggleTrans.GetChild(i).GetComponent<Toggle>();
 			tog.onValueChanged.AddListener(delegate(bool isOn)
 			{
-				OnVauleChange(tog, isOn);
+				OnValueChange(tog, isOn);
 			});
 		}
 	}
@@ -425,7 +425,7 @@ public class tixianPanel : MonoBehaviour
 		}
 		else
 		{
-			tixianChanceItemObj.gameObject.SetActive(value: false);
+			tixianChanceItemObj.gameObject.SetActive(false);
 			if (istimeout)
 			{
 				istimeout = false;
@@ -438,7 +438,7 @@ public class tixianPanel : MonoBehaviour
 	/// Runs for changes to both on and off, so the last event raised decides selectCount. Toggle
 	/// names must parse as float.
 	/// </summary>
-	private void OnVauleChange(Toggle tog, bool ison)
+	private void OnValueChange(Toggle tog, bool ison)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		print(tog.gameObject.name);
@@ -475,37 +475,37 @@ public class tixianPanel : MonoBehaviour
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
-				moneyText.text = (string)jSONNode["cash"];
-				coinText.text = (string)jSONNode["gold"];
-				cash = jSONNode["cash"].AsFloat;
-				coin = jSONNode["gold"].AsInt;
-				needVideoCount = jSONNode["count_video"].AsInt;
-				hasVideoCount = jSONNode["already_video"].AsInt;
-				convertCountText.text = "可兑换<color=#FF560CFF>" + (string)jSONNode["turn"] + "</color>现金";
-				haichaText.text = "还差猜对<color=#FF560CFF>" + (string)jSONNode["next_ti"] + "首歌曲</color>即可提现哟～";
+				JSONNode data = JSON.Parse(responseText)["data"];
+				moneyText.text = (string)data["cash"];
+				coinText.text = (string)data["gold"];
+				cash = data["cash"].AsFloat;
+				coin = data["gold"].AsInt;
+				needVideoCount = data["count_video"].AsInt;
+				hasVideoCount = data["already_video"].AsInt;
+				convertCountText.text = "可兑换<color=#FF560CFF>" + (string)data["turn"] + "</color>现金";
+				haichaText.text = "还差猜对<color=#FF560CFF>" + (string)data["next_ti"] + "首歌曲</color>即可提现哟～";
 				// Progress toward the next withdrawal. For example, next_left 3 and next_right 10
 				// give a slider value of 0.3.
-				nextObj.transform.GetChild(0).GetChild(1).GetComponent<Slider>().value = (float)jSONNode["next_left"] / jSONNode["next_right"].AsFloat;
-				nameText.text = (string)jSONNode["us_info"]["nickname"];
-				IDText.text = (string)jSONNode["us_info"]["id"];
-				Singleton<ImageLoader>.Instance.LoadImage((string)jSONNode["us_info"]["avatar"], avatarImg, false);
+				nextObj.transform.GetChild(0).GetChild(1).GetComponent<Slider>().value = (float)data["next_left"] / data["next_right"].AsFloat;
+				nameText.text = (string)data["us_info"]["nickname"];
+				IDText.text = (string)data["us_info"]["id"];
+				Singleton<ImageLoader>.Instance.LoadImage((string)data["us_info"]["avatar"], avatarImg, false);
 				// The server list must not hold more entries than rewardList.
-				for (int i = 0; i < jSONNode["zhuanpan"].Count; i++)
+				for (int i = 0; i < data["zhuanpan"].Count; i++)
 				{
-					rewardList[i].GetChild(1).GetComponent<Text>().text = (string)jSONNode["zhuanpan"][i];
+					rewardList[i].GetChild(1).GetComponent<Text>().text = (string)data["zhuanpan"][i];
 				}
 				// Listeners are removed before being added, because Init runs often and handlers
 				// would otherwise stack. A value other than 0 or 1 leaves the button as it was.
-				if (jSONNode["next_ti_is_ready"].AsInt == 0)
+				if (data["next_ti_is_ready"].AsInt == 0)
 				{
-					nextObj.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "距离下次提现还差" + ((int)jSONNode["next_right"] - (int)jSONNode["next_left"]) + "首歌曲";
+					nextObj.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "距离下次提现还差" + ((int)data["next_right"] - (int)data["next_left"]) + "首歌曲";
 					nextObj.transform.GetChild(0).GetChild(3).GetComponent<Image>().sprite = tixianBtnSprite[0];
 					nextObj.transform.GetChild(0).GetChild(3).GetComponent<Button>().enabled = true;
 					nextObj.transform.GetChild(0).GetChild(3).GetComponent<Button>().onClick.RemoveAllListeners();
 					nextObj.transform.GetChild(0).GetChild(3).GetComponent<Button>().onClick.AddListener(OnClickTipsObj);
 				}
-				else if (jSONNode["next_ti_is_ready"].AsInt == 1)
+				else if (data["next_ti_is_ready"].AsInt == 1)
 				{
 					nextObj.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "可发起提现了呦~";
 					nextObj.transform.GetChild(0).GetChild(3).GetComponent<Image>().sprite = tixianBtnSprite[3];
@@ -515,12 +515,12 @@ public class tixianPanel : MonoBehaviour
 				}
 				// A positive end_time means a window is open. The countdown restarts from the
 				// server value, and expiry is armed again.
-				if (jSONNode["end_time"].AsFloat > 0f)
+				if (data["end_time"].AsFloat > 0f)
 				{
-					tixianChanceItemObj.gameObject.SetActive(value: true);
-					time = jSONNode["end_time"];
+					tixianChanceItemObj.gameObject.SetActive(true);
+					time = data["end_time"];
 					istimeout = true;
-					if (!jSONNode["is_chou"])
+					if (!data["is_chou"])
 					{
 						isHasDraw = false;
 						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetComponent<Image>().sprite = tixianBtnSprite[1];
@@ -534,24 +534,24 @@ public class tixianPanel : MonoBehaviour
 						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetComponent<Image>().sprite = tixianBtnSprite[3];
 						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetChild(0).GetComponent<Text>().text = "立即提现";
 						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.RemoveAllListeners();
-						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.AddListener(OnClickChanghTixian);
+						tixianChanceItemObj.transform.GetChild(0).GetChild(2).GetComponent<Button>().onClick.AddListener(OnClickChanceTixian);
 					}
 				}
 				else
 				{
-					tixianChanceItemObj.gameObject.SetActive(value: false);
+					tixianChanceItemObj.gameObject.SetActive(false);
 				}
 				// Up to six entries, one per toggle. Each toggle's name becomes the price, and
-				// OnVauleChange and OnClickTixian parse it from there.
-				for (int j = 0; j < jSONNode["price_list"].Count; j++)
+				// OnValueChange and OnClickTixian parse it from there.
+				for (int j = 0; j < data["price_list"].Count; j++)
 				{
-					toggleTrans.GetChild(j).GetChild(1).GetComponent<Text>().text = (string)jSONNode["price_list"][j] + "<size=24>元</size>";
-					toggleTrans.GetChild(j).name = (string)jSONNode["price_list"][j];
+					toggleTrans.GetChild(j).GetChild(1).GetComponent<Text>().text = (string)data["price_list"][j] + "<size=24>元</size>";
+					toggleTrans.GetChild(j).name = (string)data["price_list"][j];
 				}
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
@@ -560,14 +560,14 @@ public class tixianPanel : MonoBehaviour
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		NativeHelper.OnShowBanner(true);
-		tipsObj.gameObject.SetActive(value: true);
+		tipsObj.gameObject.SetActive(true);
 	}
 
 	private void OnClickCloseTipsObj()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		NativeHelper.OnShowBanner(false);
-		tipsObj.gameObject.SetActive(value: false);
+		tipsObj.gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -583,7 +583,7 @@ public class tixianPanel : MonoBehaviour
 			return;
 		}
 		NativeHelper.OnShowBanner(true);
-		convertObj.gameObject.SetActive(value: true);
+		convertObj.gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -598,20 +598,20 @@ public class tixianPanel : MonoBehaviour
 		// feature showed a video last decides what runs when it closes.
 		MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = delegate
 		{
-			Dictionary<string, string> reportCount = new Dictionary<string, string>
+			Dictionary<string, string> videoDic = new Dictionary<string, string>
 			{
 				{ "uid", Singleton<ApplicationData>.Instance.UID },
 				{ "type", "12" },
 				{ "online_time", Singleton<ApplicationData>.Instance.Time.ToString() },
 				{ "kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString() }
 			};
-			int num2 = Random.Range(10, 100);
-			reportCount.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb12" + num2 + Singleton<ApplicationData>.Instance.UID) + num2);
-			APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", reportCount, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+			int rand = Random.Range(10, 100);
+			videoDic.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb12" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+			APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 			{
 				if (!isSuccess)
 				{
-					Debug.LogError($"APIRquest Error");
+					Debug.LogError("APIRquest Error");
 				}
 			}, null);
 
@@ -623,16 +623,16 @@ public class tixianPanel : MonoBehaviour
 			{
 				if (isSuccess)
 				{
-					JSONNode jSONNode = JSON.Parse(responseText)["data"];
-					moneyText.text = (string)jSONNode["cash"];
-					coinText.text = (string)jSONNode["gold"];
+					JSONNode data = JSON.Parse(responseText)["data"];
+					moneyText.text = (string)data["cash"];
+					coinText.text = (string)data["gold"];
 					NativeHelper.OnShowBanner(false);
-					convertObj.SetActive(value: false);
+					convertObj.SetActive(false);
 					Init();
 				}
 				else
 				{
-					Debug.LogError($"APIRquest Error");
+					Debug.LogError("APIRquest Error");
 				}
 			}, null);
 		};
@@ -642,29 +642,29 @@ public class tixianPanel : MonoBehaviour
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		NativeHelper.OnShowBanner(false);
-		convertObj.gameObject.SetActive(value: false);
+		convertObj.gameObject.SetActive(false);
 	}
 
 	/// <summary>
 	/// Withdraws the drawn amount rather than the selected tier.
 	/// </summary>
-	private void OnClickChanghTixian()
+	private void OnClickChanceTixian()
 	{
 		NativeHelper.OnShowBanner(false);
-		drawChanceObj.SetActive(value: false);
-		OnClickTixian1("1");
+		drawChanceObj.SetActive(false);
+		OnClickDrawTixian("1");
 	}
 
 	private void OnClickGetDraw()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		drawObj.gameObject.SetActive(value: true);
+		drawObj.gameObject.SetActive(true);
 	}
 
 	private void OnClickCloseDraw()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		drawObj.SetActive(value: false);
+		drawObj.SetActive(false);
 	}
 
 	private void OnClickDraw()
@@ -699,15 +699,15 @@ public class tixianPanel : MonoBehaviour
 			isdrawing = false;
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
+				JSONNode data = JSON.Parse(responseText)["data"];
 				// The draw response also resets the countdown, so the window's remaining time
 				// follows the server.
-				time = jSONNode["time"];
-				drawChanceCounttext.text = "可提现" + (string)jSONNode["val"] + "元";
-				Singleton<ApplicationData>.Instance.drawCount = jSONNode["val"].AsFloat;
+				time = data["time"];
+				drawChanceCounttext.text = "可提现" + (string)data["val"] + "元";
+				Singleton<ApplicationData>.Instance.drawCount = data["val"].AsFloat;
 				for (int i = 0; i < 8; i++)
 				{
-					if (int.Parse(boxList[i].name) == jSONNode["kill"].AsInt)
+					if (int.Parse(boxList[i].name) == data["kill"].AsInt)
 					{
 						isdrawing = true;
 						StartCoroutine(Move(i + 1));
@@ -731,7 +731,7 @@ public class tixianPanel : MonoBehaviour
 			{
 				// This local time hides the countdown field of the same name, so the animation
 				// never touches the withdrawal countdown.
-				float time = 0.02f * (float)(5 - j);
+				float time = 0.02f * (5 - j);
 				mask.transform.DOLocalMove(boxList[i].localPosition, time);
 				yield return new WaitForSeconds(time);
 			}
@@ -742,7 +742,7 @@ public class tixianPanel : MonoBehaviour
 			{
 				// On the first slow lap j is 0, so each move snaps with zero duration and each
 				// wait lasts about one frame.
-				float time = 0.02f * (float)j;
+				float time = 0.02f * j;
 				mask.transform.DOLocalMove(boxList[i].localPosition, time);
 				yield return new WaitForSeconds(time);
 			}
@@ -762,36 +762,36 @@ public class tixianPanel : MonoBehaviour
 			NativeHelper.OnShowRewardVideo();
 			MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = delegate
 			{
-				Dictionary<string, string> reportCount = new Dictionary<string, string>
+				Dictionary<string, string> videoDic = new Dictionary<string, string>
 				{
 					{ "uid", Singleton<ApplicationData>.Instance.UID },
 					{ "type", "13" },
 					{ "online_time", Singleton<ApplicationData>.Instance.Time.ToString() },
 					{ "kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString() }
 				};
-				int num2 = Random.Range(10, 100);
-				reportCount.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb13" + num2 + Singleton<ApplicationData>.Instance.UID) + num2);
-				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", reportCount, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+				int rand = Random.Range(10, 100);
+				videoDic.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb13" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 				{
 					if (!isSuccess)
 					{
-						Debug.LogError($"APIRquest Error");
+						Debug.LogError("APIRquest Error");
 					}
 				}, null);
 
 				// Shows the amount drawn earlier in the coin popup.
 				drawCoinCountText.text = "+" + Singleton<ApplicationData>.Instance.drawCount;
-				drawObj.SetActive(value: false);
+				drawObj.SetActive(false);
 				NativeHelper.OnShowBanner(true);
-				drawCoinObj.SetActive(value: true);
+				drawCoinObj.SetActive(true);
 				Init();
 			};
 		}
 		else
 		{
-			drawObj.SetActive(value: false);
+			drawObj.SetActive(false);
 			NativeHelper.OnShowBanner(true);
-			drawChanceObj.SetActive(value: true);
+			drawChanceObj.SetActive(true);
 			Init();
 		}
 	}
@@ -807,22 +807,22 @@ public class tixianPanel : MonoBehaviour
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
+				JSONNode data = JSON.Parse(responseText)["data"];
 				// Opens a withdrawal window on the server. Init then shows the chance item with
 				// the new end time.
-				time = jSONNode["end_time"];
+				time = data["end_time"];
 				Init();
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
 	private void OnClickClose()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -843,30 +843,30 @@ public class tixianPanel : MonoBehaviour
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
+				JSONNode data = JSON.Parse(responseText)["data"];
 				// The record popup opens only after a successful response.
-				recordObj.SetActive(value: true);
-				for (int i = 0; i < jSONNode.Count; i++)
+				recordObj.SetActive(true);
+				for (int i = 0; i < data.Count; i++)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(recordItem, contentTrans);
-					Text component = gameObject.transform.GetChild(1).GetComponent<Text>();
-					Text component2 = gameObject.transform.GetChild(2).GetComponent<Text>();
-					Text component3 = gameObject.transform.GetChild(3).GetComponent<Text>();
-					component.text = (string)jSONNode[i]["created_at"];
-					component2.text = (string)jSONNode[i]["tx_price"];
+					GameObject item = Instantiate(recordItem, contentTrans);
+					Text timeText = item.transform.GetChild(1).GetComponent<Text>();
+					Text priceText = item.transform.GetChild(2).GetComponent<Text>();
+					Text stateText = item.transform.GetChild(3).GetComponent<Text>();
+					timeText.text = (string)data[i]["created_at"];
+					priceText.text = (string)data[i]["tx_price"];
 					// 1 means under review and 2 means paid; both skip the shared line below. 3
 					// and 4 fall through to the rejected label. Any other state keeps the prefab
 					// text.
-					switch (jSONNode[i]["state"].AsInt)
+					switch (data[i]["state"].AsInt)
 					{
 						case 1:
 							{
-								component3.text = "<color=#FFFF4CFF>审核中</color>";
+								stateText.text = "<color=#FFFF4CFF>审核中</color>";
 								continue;
 							}
 						case 2:
 							{
-								component3.text = "<color=#6EFFA7FF>已打款</color>";
+								stateText.text = "<color=#6EFFA7FF>已打款</color>";
 								continue;
 							}
 						case 3:
@@ -876,12 +876,12 @@ public class tixianPanel : MonoBehaviour
 						default:
 							continue;
 					}
-					component3.text = "<color=#FF4E51FF>审核未通过</color>";
+					stateText.text = "<color=#FF4E51FF>审核未通过</color>";
 				}
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
@@ -901,7 +901,7 @@ public class tixianPanel : MonoBehaviour
 	/// The checks run in a fixed order: login, then balance, then the 0.3 tier's video gate, then
 	/// the highest-tier rule. Only a request that passes all of these reaches tuixy/share_info.
 	/// </summary>
-	private void OnClickTixian(string str)
+	private void OnClickTixian(string isChou)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		sureCount = selectCount;
@@ -922,7 +922,7 @@ public class tixianPanel : MonoBehaviour
 		}
 		else if (selectCount == 0.3f)
 		{
-			tiXianObj3.SetActive(value: true);
+			tiXianObj3.SetActive(true);
 			tixianCountText2.text = "0.3<size=30>元</size>";
 			desText3.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
 			if (hasVideoCount >= needVideoCount)
@@ -944,51 +944,51 @@ public class tixianPanel : MonoBehaviour
 		{
 			// Finds the highest tier among toggles 1 to 5 that the cash balance covers. Toggle 0
 			// is left out, and those five names must parse as int. Example: tiers 1, 5, 10, 20, 50
-			// with cash 12.5 give num 10. Choosing 5 is then rejected, and choosing 10 goes on.
-			int num = 0;
+			// with cash 12.5 give maxTier 10. Choosing 5 is then rejected, and choosing 10 goes on.
+			int maxTier = 0;
 			for (int i = 1; i < 6; i++)
 			{
-				if (int.Parse(toggleTrans.GetChild(i).name) > num && int.Parse(toggleTrans.GetChild(i).name) <= cash)
+				if (int.Parse(toggleTrans.GetChild(i).name) > maxTier && int.Parse(toggleTrans.GetChild(i).name) <= cash)
 				{
-					num = int.Parse(toggleTrans.GetChild(i).name);
+					maxTier = int.Parse(toggleTrans.GetChild(i).name);
 				}
 			}
 			// The selected tier must equal the highest tier the balance covers.
-			if ((float)num != selectCount)
+			if (maxTier != selectCount)
 			{
 				MonoSingleton<DialogPanel>.Instance.showDialog("余额已超过当前金额，\n请发起更高的提现金额");
 			}
 			else
 			{
-				Dictionary<string, string> tt = new Dictionary<string, string>
+				Dictionary<string, string> toShareInfo = new Dictionary<string, string>
 				{
 					{ "uid", Singleton<ApplicationData>.Instance.UID }
 				};
-				tt.Add("v", selectCount.ToString());
-				tt.Add("is_chou", str);
-				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/share_info", tt, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+				toShareInfo.Add("v", selectCount.ToString());
+				toShareInfo.Add("is_chou", isChou);
+				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/share_info", toShareInfo, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 				{
 					if (isSuccess)
 					{
-						JSONNode jSONNode = JSON.Parse(responseText);
+						JSONNode json = JSON.Parse(responseText);
 						// 301 means the level requirement is not met. 302 and 200 open the same
 						// invite dialog. Any other code closes nothing and shows nothing.
-						if (jSONNode["code"].AsInt == 301)
+						if (json["code"].AsInt == 301)
 						{
-							tiXianObj2.SetActive(value: true);
+							tiXianObj2.SetActive(true);
 							tixianCountText1.text = selectCount + "<size=30>元</size>";
-							desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)jSONNode["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
+							desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
 						}
-						else if (jSONNode["code"].AsInt == 302)
+						else if (json["code"].AsInt == 302)
 						{
-							tixianObj.SetActive(value: true);
-							JSONNode jSONNode2 = jSONNode["data"];
+							tixianObj.SetActive(true);
+							JSONNode data = json["data"];
 							tixianCountText.text = selectCount + "<size=30>元</size>";
-							tipsText.text = "需邀" + (string)jSONNode2["share"] + "名好友助力提现 | 已邀： " + (string)jSONNode2["already"] + "人";
+							tipsText.text = "需邀" + (string)data["share"] + "名好友助力提现 | 已邀： " + (string)data["already"] + "人";
 							// The direct withdraw button appears only when the invited count has
 							// reached the required count. Otherwise the same button sends an
 							// invite.
-							if ((int)jSONNode2["already"] >= (int)jSONNode2["share"])
+							if ((int)data["already"] >= (int)data["share"])
 							{
 								btnTipsImage.sprite = btnTipsSprites[0];
 								sureBtn.transform.GetChild(0).GetComponent<Text>().text = "立即提现";
@@ -1005,15 +1005,15 @@ public class tixianPanel : MonoBehaviour
 						}
 						else
 						{
-							if (jSONNode["code"].AsInt != 200)
+							if (json["code"].AsInt != 200)
 							{
 								return;
 							}
-							tixianObj.SetActive(value: true);
-							JSONNode jSONNode3 = jSONNode["data"];
+							tixianObj.SetActive(true);
+							JSONNode data = json["data"];
 							tixianCountText.text = selectCount + "<size=30>元</size>";
-							tipsText.text = "需邀" + (string)jSONNode3["share"] + "名好友助力提现 | 已邀： " + (string)jSONNode3["already"] + "人";
-							if ((int)jSONNode3["already"] >= (int)jSONNode3["share"])
+							tipsText.text = "需邀" + (string)data["share"] + "名好友助力提现 | 已邀： " + (string)data["already"] + "人";
+							if ((int)data["already"] >= (int)data["share"])
 							{
 								btnTipsImage.sprite = btnTipsSprites[0];
 								sureBtn.transform.GetChild(0).GetComponent<Text>().text = "立即提现";
@@ -1031,7 +1031,7 @@ public class tixianPanel : MonoBehaviour
 					}
 					else
 					{
-						Debug.LogError($"APIRquest Error");
+						Debug.LogError("APIRquest Error");
 					}
 				}, null);
 			}
@@ -1042,7 +1042,7 @@ public class tixianPanel : MonoBehaviour
 	/// Same flow as OnClickTixian, but it uses the drawn amount in drawCount and skips the
 	/// highest-tier rule. is_chou tells the server which path the request came from.
 	/// </summary>
-	private void OnClickTixian1(string str)
+	private void OnClickDrawTixian(string isChou)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		sureCount = Singleton<ApplicationData>.Instance.drawCount;
@@ -1061,7 +1061,7 @@ public class tixianPanel : MonoBehaviour
 		}
 		else if (Singleton<ApplicationData>.Instance.drawCount == 0.3f)
 		{
-			tiXianObj3.SetActive(value: true);
+			tiXianObj3.SetActive(true);
 			tixianCountText2.text = "0.3<size=30>元</size>";
 			desText3.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
 			if (hasVideoCount >= needVideoCount)
@@ -1081,30 +1081,30 @@ public class tixianPanel : MonoBehaviour
 		}
 		else
 		{
-			Dictionary<string, string> tt = new Dictionary<string, string>
+			Dictionary<string, string> toShareInfo = new Dictionary<string, string>
 			{
 				{ "uid", Singleton<ApplicationData>.Instance.UID }
 			};
-			tt.Add("v", Singleton<ApplicationData>.Instance.drawCount.ToString());
-			tt.Add("is_chou", str);
-			APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/share_info", tt, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+			toShareInfo.Add("v", Singleton<ApplicationData>.Instance.drawCount.ToString());
+			toShareInfo.Add("is_chou", isChou);
+			APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/share_info", toShareInfo, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 			{
 				if (isSuccess)
 				{
-					JSONNode jSONNode = JSON.Parse(responseText);
-					if (jSONNode["code"].AsInt == 301)
+					JSONNode json = JSON.Parse(responseText);
+					if (json["code"].AsInt == 301)
 					{
-						tiXianObj2.SetActive(value: true);
+						tiXianObj2.SetActive(true);
 						tixianCountText1.text = Singleton<ApplicationData>.Instance.drawCount + "<size=30>元</size>";
-						desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)jSONNode["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
+						desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
 					}
-					else if (jSONNode["code"].AsInt == 302)
+					else if (json["code"].AsInt == 302)
 					{
-						tixianObj.SetActive(value: true);
-						JSONNode jSONNode2 = jSONNode["data"];
+						tixianObj.SetActive(true);
+						JSONNode data = json["data"];
 						tixianCountText.text = Singleton<ApplicationData>.Instance.drawCount + "<size=30>元</size>";
-						tipsText.text = "需邀" + (string)jSONNode2["share"] + "名好友助力提现 | 已邀： " + (string)jSONNode2["already"] + "人";
-						if ((int)jSONNode2["already"] >= (int)jSONNode2["share"])
+						tipsText.text = "需邀" + (string)data["share"] + "名好友助力提现 | 已邀： " + (string)data["already"] + "人";
+						if ((int)data["already"] >= (int)data["share"])
 						{
 							btnTipsImage.sprite = btnTipsSprites[0];
 							sureBtn.transform.GetChild(0).GetComponent<Text>().text = "立即提现";
@@ -1121,15 +1121,15 @@ public class tixianPanel : MonoBehaviour
 					}
 					else
 					{
-						if (jSONNode["code"].AsInt != 200)
+						if (json["code"].AsInt != 200)
 						{
 							return;
 						}
-						tixianObj.SetActive(value: true);
-						JSONNode jSONNode3 = jSONNode["data"];
+						tixianObj.SetActive(true);
+						JSONNode data = json["data"];
 						tixianCountText.text = Singleton<ApplicationData>.Instance.drawCount + "<size=30>元</size>";
-						tipsText.text = "需邀" + (string)jSONNode3["share"] + "名好友助力提现 | 已邀： " + (string)jSONNode3["already"] + "人";
-						if ((int)jSONNode3["already"] >= (int)jSONNode3["share"])
+						tipsText.text = "需邀" + (string)data["share"] + "名好友助力提现 | 已邀： " + (string)data["already"] + "人";
+						if ((int)data["already"] >= (int)data["share"])
 						{
 							btnTipsImage.sprite = btnTipsSprites[0];
 							sureBtn.transform.GetChild(0).GetComponent<Text>().text = "立即提现";
@@ -1147,7 +1147,7 @@ public class tixianPanel : MonoBehaviour
 				}
 				else
 				{
-					Debug.LogError($"APIRquest Error");
+					Debug.LogError("APIRquest Error");
 				}
 			}, null);
 		}
@@ -1159,20 +1159,20 @@ public class tixianPanel : MonoBehaviour
 	/// </summary>
 	private void OnVideoCloseCall()
 	{
-		Dictionary<string, string> reportCount = new Dictionary<string, string>
+		Dictionary<string, string> videoDic = new Dictionary<string, string>
 		{
 			{ "uid", Singleton<ApplicationData>.Instance.UID },
 			{ "type", "14" },
 			{ "online_time", Singleton<ApplicationData>.Instance.Time.ToString() },
 			{ "kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString() }
 		};
-		int num = Random.Range(10, 100);
-		reportCount.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb14" + num + Singleton<ApplicationData>.Instance.UID) + num);
-		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", reportCount, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+		int rand = Random.Range(10, 100);
+		videoDic.Add("code", Random.Range(100000, 1000000) + UtilTools.EncryptString("sb14" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
 			if (!isSuccess)
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 
@@ -1184,11 +1184,11 @@ public class tixianPanel : MonoBehaviour
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
-				desText3.text = "看" + (string)jSONNode["count"] + "条视频发起提现<color=#FF7842FF>(已看" + ((int)jSONNode["count"] - (int)jSONNode["will"]) + "条)</color>";
+				JSONNode data = JSON.Parse(responseText)["data"];
+				desText3.text = "看" + (string)data["count"] + "条视频发起提现<color=#FF7842FF>(已看" + ((int)data["count"] - (int)data["will"]) + "条)</color>";
 				// While videos remain, the button plays another one and sets this method again as
 				// the close handler. Each video therefore leads back here.
-				if (jSONNode["will"].AsInt == 0)
+				if (data["will"].AsInt == 0)
 				{
 					tixianBtn3.onClick.RemoveAllListeners();
 					tixianBtn3.onClick.AddListener(OnClickSure);
@@ -1205,7 +1205,7 @@ public class tixianPanel : MonoBehaviour
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
@@ -1224,19 +1224,19 @@ public class tixianPanel : MonoBehaviour
 		toSuccess.Add("num", sureCount.ToString());
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/fetch", toSuccess, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
-			JSONNode jSONNode = JSON.Parse(responseText);
-			_ = jSONNode["data"];
+			JSONNode json = JSON.Parse(responseText);
+			_ = json["data"];
 			if (isSuccess)
 			{
-				tixianObj.SetActive(value: false);
-				tiXianObj3.SetActive(value: false);
+				tixianObj.SetActive(false);
+				tiXianObj3.SetActive(false);
 				Init();
-				MonoSingleton<DialogPanel>.Instance.showDialog((string)jSONNode["message"]);
+				MonoSingleton<DialogPanel>.Instance.showDialog((string)json["message"]);
 			}
 			else
 			{
-				MonoSingleton<DialogPanel>.Instance.showDialog((string)jSONNode["code"]);
-				Debug.LogError($"APIRquest Error");
+				MonoSingleton<DialogPanel>.Instance.showDialog((string)json["code"]);
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
@@ -1244,46 +1244,46 @@ public class tixianPanel : MonoBehaviour
 	private void OnClickInvite()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		Dictionary<string, string> inviteTOUser = new Dictionary<string, string>
+		Dictionary<string, string> inviteToUser = new Dictionary<string, string>
 		{
 			{ "uid", Singleton<ApplicationData>.Instance.UID }
 		};
 		// from and qd go to the server as they stand. The header invite button sends "0" and "1"
 		// instead.
-		inviteTOUser.Add("from", selectCount.ToString());
-		inviteTOUser.Add("qd", "10");
-		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/url", inviteTOUser, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+		inviteToUser.Add("from", selectCount.ToString());
+		inviteToUser.Add("qd", "10");
+		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/url", inviteToUser, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
-				NativeHelper.OnWechatShare((string)jSONNode["url"], (string)jSONNode["share_title"], (string)jSONNode["share_desc"], (string)jSONNode["share_img"]);
+				JSONNode data = JSON.Parse(responseText)["data"];
+				NativeHelper.OnWechatShare((string)data["url"], (string)data["share_title"], (string)data["share_desc"], (string)data["share_img"]);
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
 
-	private void OnClickInvite1()
+	private void OnClickTitleInvite()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		Dictionary<string, string> inviteTOUser = new Dictionary<string, string> {
+		Dictionary<string, string> inviteToUser = new Dictionary<string, string> {
 			{ "uid", Singleton<ApplicationData>.Instance.UID },
 			{ "from", "0" },
 			{ "qd", "1" }
 		};
-		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/url", inviteTOUser, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
+		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/url", inviteToUser, delegate(APIRequest apiRequest, bool isSuccess, string responseText)
 		{
 			if (isSuccess)
 			{
-				JSONNode jSONNode = JSON.Parse(responseText)["data"];
-				NativeHelper.OnWechatShare((string)jSONNode["url"], (string)jSONNode["share_title"], (string)jSONNode["share_desc"], (string)jSONNode["share_img"]);
+				JSONNode data = JSON.Parse(responseText)["data"];
+				NativeHelper.OnWechatShare((string)data["url"], (string)data["share_title"], (string)data["share_desc"], (string)data["share_img"]);
 			}
 			else
 			{
-				Debug.LogError($"APIRquest Error");
+				Debug.LogError("APIRquest Error");
 			}
 		}, null);
 	}
@@ -1291,13 +1291,13 @@ public class tixianPanel : MonoBehaviour
 	private void OnClickRecordClose()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		recordObj.SetActive(value: false);
+		recordObj.SetActive(false);
 	}
 
 	private void OnClickTixianClose()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		tixianObj.SetActive(value: false);
+		tixianObj.SetActive(false);
 	}
 
 	/// <summary>
@@ -1306,10 +1306,10 @@ public class tixianPanel : MonoBehaviour
 	/// </summary>
 	public string FormatTwoTime(int totalSeconds)
 	{
-		int num = totalSeconds / 60;
-		string text = ((!((float)num < 10f)) ? num.ToString() : ("0" + num));
-		int num2 = totalSeconds - num * 60;
-		string text2 = ((num2 >= 10) ? num2.ToString() : ("0" + num2));
-		return string.Format("{0}:{1}", text, text2);
+		int minute = totalSeconds / 60;
+		string mm = minute < 10 ? "0" + minute : minute.ToString();
+		int second = totalSeconds - minute * 60;
+		string ss = second >= 10 ? second.ToString() : "0" + second;
+		return string.Format("{0}:{1}", mm, ss);
 	}
 }
