@@ -221,8 +221,8 @@ public class AudioManager : MonoSingleton<AudioManager>
                     OnMp3PlayCall(_audioSource.clip);
                     OnMp3PlayCall = null;
                 }
-                string flieName = UtilTools.getLastPath(mp3Url);
-                string toFilepath = audioPath + flieName;
+                string fileName = UtilTools.getLastPath(mp3Url);
+                string toFilepath = audioPath + fileName;
 
                 Debug.Log("loadPlayLocalAudio____toFilepath____" + toFilepath);
                 System.IO.Stream sw = new System.IO.FileStream(toFilepath, System.IO.FileMode.Create);

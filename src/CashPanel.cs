@@ -110,14 +110,14 @@ public class CashPanel : MonoBehaviour
         NativeHelper.OnShowRewardVideo();
         MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
         {
-            Dictionary<string, string> para2 = new Dictionary<string, string>();
-            para2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-            para2.Add("type", "3");
-            para2.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
-            para2.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-            int rand9 = UnityEngine.Random.Range(10, 100);
-            para2.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb3" + rand9 + Singleton<ApplicationData>.Instance.UID) + rand9);
-            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", para2, (apiRequest, isSuccess, responseText) =>
+            Dictionary<string, string> videoDic = new Dictionary<string, string>();
+            videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+            videoDic.Add("type", "3");
+            videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
+            videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
+            int rand = UnityEngine.Random.Range(10, 100);
+            videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb3" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
             {
                 if (isSuccess)
                 {
@@ -156,14 +156,14 @@ public class CashPanel : MonoBehaviour
         NativeHelper.OnShowRewardVideo();
         MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
         {
-            Dictionary<string, string> para2 = new Dictionary<string, string>();
-            para2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-            para2.Add("type", "4");
-            para2.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
-            para2.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-            int rand9 = UnityEngine.Random.Range(10, 100);
-            para2.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb4" + rand9 + Singleton<ApplicationData>.Instance.UID) + rand9);
-            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", para2, (apiRequest, isSuccess, responseText) =>
+            Dictionary<string, string> videoDic = new Dictionary<string, string>();
+            videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+            videoDic.Add("type", "4");
+            videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
+            videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
+            int rand = UnityEngine.Random.Range(10, 100);
+            videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb4" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
             {
                 if (isSuccess)
                 {
@@ -201,14 +201,14 @@ public class CashPanel : MonoBehaviour
         NativeHelper.OnShowRewardVideo();
         MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
         {
-            Dictionary<string, string> para2 = new Dictionary<string, string>();
-            para2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-            para2.Add("type", "5");
-            para2.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
-            para2.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-            int rand9 = UnityEngine.Random.Range(10, 100);
-            para2.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb5" + rand9 + Singleton<ApplicationData>.Instance.UID) + rand9);
-            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", para2, (apiRequest, isSuccess, responseText) =>
+            Dictionary<string, string> videoDic = new Dictionary<string, string>();
+            videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+            videoDic.Add("type", "5");
+            videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
+            videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
+            int rand = UnityEngine.Random.Range(10, 100);
+            videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000).ToString() + UtilTools.EncryptString("sb5" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+            APIRequest.Create("").Send(HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
             {
                 if (isSuccess)
                 {

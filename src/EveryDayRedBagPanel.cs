@@ -17,9 +17,9 @@ public class EveryDayRedBagPanel : MonoBehaviour
 
 	private bool is_video = false;
 
-	private Color color1 = new Color(255/255f,255/255f,255/255f,0.8f);
-	private Color color2 = new Color(255/255f,255/255f,255/255f,0.8f);
-	private Color color3 = new Color(255/255f,255/255f,255/255f,0.3f);
+	private Color doubleColor = new Color(255/255f,255/255f,255/255f,0.8f);
+	private Color doubleAgainColor = new Color(255/255f,255/255f,255/255f,0.8f);
+	private Color doubledColor = new Color(255/255f,255/255f,255/255f,0.3f);
 
 	private void Start()
 	{
@@ -130,7 +130,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 							NativeHelper.OnShowRewardVideo();
 							MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
 								{
-									CloseCall1(btn.gameObject);
+									CloseCallGet(btn.gameObject);
 								};
 							});
 							break;
@@ -143,19 +143,19 @@ public class EveryDayRedBagPanel : MonoBehaviour
 								if (data[i - 2]["double_num"].AsInt == 0)
 								{
 								_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().text = "点击翻倍";
-									_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = color1;
+									_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = doubleColor;
 								}
 								else
 								{
 								_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().text = "再次翻倍";
-									_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = color2;
+									_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = doubleAgainColor;
 								}
 								
-								Button btn1 = _fourbagObj.GetChild(i).GetChild(1).GetComponent<Button>();
-								btn1.onClick.RemoveAllListeners();
-								btn1.onClick.AddListener(() =>
+								Button doubleBtn = _fourbagObj.GetChild(i).GetChild(1).GetComponent<Button>();
+								doubleBtn.onClick.RemoveAllListeners();
+								doubleBtn.onClick.AddListener(() =>
 								{
-									ClickDouble(btn1.gameObject);
+									ClickDouble(doubleBtn.gameObject);
 								});
 							
 							break;
@@ -166,7 +166,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 							_fourbagObj.GetChild(i).GetChild(1).GetChild(0).GetComponent<Text>().text =
 								data[i - 2]["award"] + "<size=24>元</size>";
 							_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().text = "已翻倍";
-							_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = color3;
+							_fourbagObj.GetChild(i).GetChild(1).GetChild(2).GetComponent<Text>().color = doubledColor;
 
 							break;
 					}
@@ -181,11 +181,11 @@ public class EveryDayRedBagPanel : MonoBehaviour
 		NativeHelper.OnShowRewardVideo();
 		MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
 		{
-			CloseCall2(obj);
+			CloseCallDouble(obj);
 		};
 	}
 
-	private void CloseCall2(GameObject obj)
+	private void CloseCallDouble(GameObject obj)
 	{
 		Dictionary<string, string> videoDic = new Dictionary<string, string>();
 		videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
@@ -193,9 +193,9 @@ public class EveryDayRedBagPanel : MonoBehaviour
 		videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
 		videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
 	
-		int k = Random.Range(10, 100);
+		int rand = Random.Range(10, 100);
 		videoDic.Add("code",
-			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb8" + k + Singleton<ApplicationData>.Instance.UID) + k);
+			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb8" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
 		{
 			if (!isSuccess)
@@ -221,12 +221,12 @@ public class EveryDayRedBagPanel : MonoBehaviour
 				if (data["double"].AsInt == 1)
 				{
 					obj.transform.GetChild(2).GetComponent<Text>().text = "已翻倍";
-					obj.transform.GetChild(2).GetComponent<Text>().color = color3;
+					obj.transform.GetChild(2).GetComponent<Text>().color = doubledColor;
 				}
 				else
 				{
 					obj.transform.GetChild(2).GetComponent<Text>().text = "再次翻倍";
-					obj.transform.GetChild(2).GetComponent<Text>().color = color2;
+					obj.transform.GetChild(2).GetComponent<Text>().color = doubleAgainColor;
 					obj.transform.GetComponent<Button>().onClick.AddListener(() =>
 					{
 						ClickDouble(obj);
@@ -236,16 +236,16 @@ public class EveryDayRedBagPanel : MonoBehaviour
 		});
 	}
 	//封顶滑隔日领取     观看广告回调
-	private void CloseCall1(GameObject obj)
+	private void CloseCallGet(GameObject obj)
 	{
 		Dictionary<string, string> videoDic = new Dictionary<string, string>();
 		videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
 		videoDic.Add("type", "9");
 		videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
 		videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-		int k = Random.Range(10, 100);
+		int rand = Random.Range(10, 100);
 		videoDic.Add("code",
-			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb9" + k + Singleton<ApplicationData>.Instance.UID) + k);
+			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb9" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
 		{
 			if (!isSuccess)
@@ -270,7 +270,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 				obj.transform.GetChild(1).GetChild(0).GetComponent<Text>().text =
 					data["award"] + "<size=24>元</size>";
 				obj.transform.GetChild(1).GetChild(2).GetComponent<Text>().text = "点击翻倍";
-				obj.transform.GetChild(1).GetChild(2).GetComponent<Text>().color = color1;
+				obj.transform.GetChild(1).GetChild(2).GetComponent<Text>().color = doubleColor;
 				
 				obj.transform.GetChild(1).GetComponent<Button>().onClick.RemoveAllListeners();
 				obj.transform.GetChild(1).GetComponent<Button>().onClick.AddListener(()=>
@@ -311,7 +311,7 @@ public class EveryDayRedBagPanel : MonoBehaviour
 			if (is_video)
 			{
 				NativeHelper.OnShowRewardVideo();
-				MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = CloseCall;
+				MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = CloseCallToday;
 			}
 			else
 			{
@@ -351,16 +351,16 @@ public class EveryDayRedBagPanel : MonoBehaviour
 		}
 	}
 	//每日小红包领取
-	private void CloseCall()
+	private void CloseCallToday()
 	{
 		Dictionary<string, string> videoDic = new Dictionary<string, string>();
 		videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
 		videoDic.Add("type", "10");
 		videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
 		videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-		int k = Random.Range(10, 100);
+		int rand = Random.Range(10, 100);
 		videoDic.Add("code",
-			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb10" + k + Singleton<ApplicationData>.Instance.UID) + k);
+			Random.Range(100000, 1000000) + UtilTools.EncryptString("sb10" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
 		APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
 		{
 			if (!isSuccess)

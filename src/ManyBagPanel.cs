@@ -296,14 +296,14 @@ public class ManyBagPanel : MonoBehaviour
             NativeHelper.OnShowRewardVideo();
             MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
             {
-                Dictionary<string, string> dic1 = new Dictionary<string, string>();
-                dic1.Add("uid", Singleton<ApplicationData>.Instance.UID);
-                dic1.Add("type", "15");
-                dic1.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
-                dic1.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-                var code = UnityEngine.Random.Range(10, 100);
-                dic1.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb15" + code + Singleton<ApplicationData>.Instance.UID) + code);
-                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", dic1, (apiRequest, isSuccess, responseText) =>
+                Dictionary<string, string> videoDic = new Dictionary<string, string>();
+                videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+                videoDic.Add("type", "15");
+                videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
+                videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
+                var rand = UnityEngine.Random.Range(10, 100);
+                videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb15" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
                     {
                         if (isSuccess)
                         {
@@ -364,14 +364,14 @@ public class ManyBagPanel : MonoBehaviour
         NativeHelper.OnShowRewardVideo();
         MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
         {
-            Dictionary<string, string> dic1 = new Dictionary<string, string>();
-            dic1.Add("uid", Singleton<ApplicationData>.Instance.UID);
-            dic1.Add("type", "16");
-            dic1.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
-            dic1.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-            var code = UnityEngine.Random.Range(10, 100);
-            dic1.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb16" + code + Singleton<ApplicationData>.Instance.UID) + code);
-            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", dic1, (apiRequest, isSuccess, responseText) =>
+            Dictionary<string, string> videoDic = new Dictionary<string, string>();
+            videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+            videoDic.Add("type", "16");
+            videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
+            videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
+            var rand = UnityEngine.Random.Range(10, 100);
+            videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb16" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (apiRequest, isSuccess, responseText) =>
                 {
                     if (isSuccess)
                     {

@@ -97,10 +97,10 @@ public class NativeHelperCallBack : MonoSingleton<NativeHelperCallBack>
                 {
                   
                     JSONNode jsonNode = JSON.Parse(responseText);
-                    JSONNode promptSectionUnitData = jsonNode["data"];
+                    JSONNode data = jsonNode["data"];
                     // Stored as 1/0 rather than a bool. A failed request leaves the previous value
                     // unchanged.
-                    Singleton<ApplicationData>.Instance.ShowManyRedBag = promptSectionUnitData["is_open"].AsBool? 1 : 0;
+                    Singleton<ApplicationData>.Instance.ShowManyRedBag = data["is_open"].AsBool? 1 : 0;
                 }
                 else
                 {
@@ -131,11 +131,11 @@ public class NativeHelperCallBack : MonoSingleton<NativeHelperCallBack>
                 if (isSuccess)
                 {
                     JSONNode jsonNode = JSON.Parse(responseText);
-                    JSONNode promptSectionUnitData = jsonNode["data"];
+                    JSONNode data = jsonNode["data"];
                     // A uid of 0 means the login failed.
-                    if (promptSectionUnitData["uid"] != 0)
+                    if (data["uid"] != 0)
                     {
-                        int uid = promptSectionUnitData["uid"];
+                        int uid = data["uid"];
                         // UID is updated before the login action and the "refresh" event, so their
                         // listeners read the new id.
                         Singleton<ApplicationData>.Instance.UID = uid.ToString();

@@ -47,7 +47,7 @@ public class TaskPanel : MonoBehaviour {
 
         for (int i = 0; i < 2; i++) {
             Toggle tog = toggleTrans.GetChild(i).GetComponent<Toggle>();
-            tog.onValueChanged.AddListener((bool isOn) => OnVauleChange(tog, isOn));
+            tog.onValueChanged.AddListener((bool isOn) => OnValueChange(tog, isOn));
         }
 
         daybagBtn.onClick.AddListener(OnClickEveryDayBag);
@@ -131,7 +131,7 @@ public class TaskPanel : MonoBehaviour {
     /// </summary>
     /// <param name="tog"></param>
     /// <param name="ison"></param>
-    private void OnVauleChange(Toggle tog, bool ison) {
+    private void OnValueChange(Toggle tog, bool ison) {
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         switch (tog.name) {
             case "1":
@@ -229,32 +229,32 @@ public class TaskPanel : MonoBehaviour {
 
                 ///每日任务
                 for (int i = 0; i < data["task"].Count; i++) {
-                    GameObject emitem = Instantiate(dayItem, everyDayContent);
-                    emitem.transform.GetChild(0).GetComponent<Text>().text = (string)data["task"][i]["title"];
-                    emitem.transform.GetChild(2).GetComponent<Text>().text = "+" + (string)data["task"][i]["award"];
-                    emitem.transform.GetChild(4).GetComponent<Text>().text = (string)data["task"][i]["active_num"] + "/" + (string)data["task"][i]["num"];
-                    emitem.transform.GetChild(3).GetComponent<Slider>().value = (float)data["task"][i]["active_num"] / (float)data["task"][i]["num"].AsFloat;
+                    GameObject item = Instantiate(dayItem, everyDayContent);
+                    item.transform.GetChild(0).GetComponent<Text>().text = (string)data["task"][i]["title"];
+                    item.transform.GetChild(2).GetComponent<Text>().text = "+" + (string)data["task"][i]["award"];
+                    item.transform.GetChild(4).GetComponent<Text>().text = (string)data["task"][i]["active_num"] + "/" + (string)data["task"][i]["num"];
+                    item.transform.GetChild(3).GetComponent<Slider>().value = (float)data["task"][i]["active_num"] / data["task"][i]["num"].AsFloat;
                     if (data["task"][i]["active_num"].AsInt < data["task"][i]["num"].AsInt) {
-                        emitem.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[2];
-                        emitem.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "去完成";
-                        emitem.transform.GetChild(5).GetComponent<Button>().enabled = true;
-                        emitem.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
+                        item.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[2];
+                        item.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "去完成";
+                        item.transform.GetChild(5).GetComponent<Button>().enabled = true;
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
 
-                        emitem.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => {
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => {
                             MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(1);
                         });
                     }
                     if (data["task"][i]["is_draw"].AsInt == 0) {
-                        emitem.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[0];
-                        emitem.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "领取奖励";
-                        emitem.transform.GetChild(5).GetComponent<Button>().enabled = true;
-                        emitem.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
+                        item.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[0];
+                        item.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "领取奖励";
+                        item.transform.GetChild(5).GetComponent<Button>().enabled = true;
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
                         var type = (string)data["task"][i]["type"];
-                        emitem.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => { OnClickDaytaskGet(type); });
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => { OnClickDaytaskGet(type); });
 
                     }
                     else if (data["task"][i]["is_draw"].AsInt == 1) {//已领取
-                        Destroy(emitem);
+                        Destroy(item);
                     }
                 }
 
@@ -290,7 +290,7 @@ public class TaskPanel : MonoBehaviour {
                 }
 
                 fuliContent.GetChild(0).GetChild(0).GetComponent<Text>().text = "距离下次提现还差" + (string)data["next_red"] + "首歌";
-                fuliContent.GetChild(0).GetChild(2).GetComponent<Slider>().value = (float)data["next_left"] / (float)data["next_right"].AsFloat;
+                fuliContent.GetChild(0).GetChild(2).GetComponent<Slider>().value = (float)data["next_left"] / data["next_right"].AsFloat;
                 fuliContent.GetChild(0).GetChild(3).GetComponent<Button>().onClick.RemoveAllListeners();
                 fuliContent.GetChild(0).GetChild(3).GetComponent<Button>().onClick.AddListener(() => {
                     MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(4);
@@ -299,55 +299,55 @@ public class TaskPanel : MonoBehaviour {
 
                 fuliContent.GetChild(1).GetChild(5).GetComponent<Text>().text = "累计猜对" + (string)data["guafen_right"] + "首歌参与瓜分100万现金";
                 fuliContent.GetChild(1).GetChild(6).GetComponent<Text>().text = (string)data["guafen_left"] + "/" + (string)data["guafen_right"];
-                fuliContent.GetChild(1).GetChild(3).GetComponent<Slider>().value = (float)data["guafen_left"] / (float)data["guafen_right"].AsFloat;
+                fuliContent.GetChild(1).GetChild(3).GetComponent<Slider>().value = (float)data["guafen_left"] / data["guafen_right"].AsFloat;
                 fuliContent.GetChild(1).GetChild(4).GetComponent<Button>().onClick.RemoveAllListeners();
                 fuliContent.GetChild(1).GetChild(4).GetComponent<Button>().onClick.AddListener(() => {
                     MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(1);
                 });
 
                 for (int i = 0; i < data["fuli_list"].Count; i++) {
-                    GameObject lemitem;
+                    GameObject item;
                     if (Singleton<ApplicationData>.Instance.Check == 1) {
-                        lemitem = Instantiate(dayItem, fuliContent);
+                        item = Instantiate(dayItem, fuliContent);
                     }
                     else {
-                        lemitem = Instantiate(fuliItem, fuliContent);
+                        item = Instantiate(fuliItem, fuliContent);
                     }
 
-                    lemitem.transform.GetChild(0).GetComponent<Text>().text = (string)data["fuli_list"][i]["title"];
-                    lemitem.transform.GetChild(2).GetComponent<Text>().text = "+" + (string)data["fuli_list"][i]["award"] + (Singleton<ApplicationData>.Instance.Check == 1 ? "" : "元");
-                    lemitem.transform.GetChild(4).GetComponent<Text>().text = (string)data["fuli_list"][i]["curr"] + "/" + (string)data["fuli_list"][i]["count"];
-                    lemitem.transform.GetChild(3).GetComponent<Slider>().value = (float)data["fuli_list"][i]["curr"] / (float)data["fuli_list"][i]["count"].AsFloat;
+                    item.transform.GetChild(0).GetComponent<Text>().text = (string)data["fuli_list"][i]["title"];
+                    item.transform.GetChild(2).GetComponent<Text>().text = "+" + (string)data["fuli_list"][i]["award"] + (Singleton<ApplicationData>.Instance.Check == 1 ? "" : "元");
+                    item.transform.GetChild(4).GetComponent<Text>().text = (string)data["fuli_list"][i]["curr"] + "/" + (string)data["fuli_list"][i]["count"];
+                    item.transform.GetChild(3).GetComponent<Slider>().value = (float)data["fuli_list"][i]["curr"] / data["fuli_list"][i]["count"].AsFloat;
 
                     if (Singleton<ApplicationData>.Instance.Check == 0) {
                         if (data["fuli_list"][i]["tx"].AsInt == 1) {
-                            lemitem.transform.GetChild(6).gameObject.SetActive(true);
+                            item.transform.GetChild(6).gameObject.SetActive(true);
                         }
                         else {
-                            lemitem.transform.GetChild(6).gameObject.SetActive(false);
+                            item.transform.GetChild(6).gameObject.SetActive(false);
                         }
                     }
 
                     if (data["fuli_list"][i]["curr"].AsInt < data["fuli_list"][i]["count"].AsInt) {
-                        lemitem.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[2];
-                        lemitem.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "去完成";
-                        lemitem.transform.GetChild(5).GetComponent<Button>().enabled = true;
-                        lemitem.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
+                        item.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[2];
+                        item.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "去完成";
+                        item.transform.GetChild(5).GetComponent<Button>().enabled = true;
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
 
-                        lemitem.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => {
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => {
                             MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(1);
                         });
                     }
                     if (data["fuli_list"][i]["is_draw"].AsInt == 0) {
-                        lemitem.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[0];
-                        lemitem.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "领取奖励";
-                        lemitem.transform.GetChild(5).GetComponent<Button>().enabled = true;
-                        lemitem.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
+                        item.transform.GetChild(5).GetComponent<Image>().sprite = signBtnSprite[0];
+                        item.transform.GetChild(5).GetChild(0).GetComponent<Text>().text = "领取奖励";
+                        item.transform.GetChild(5).GetComponent<Button>().enabled = true;
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.RemoveAllListeners();
                         var type = (string)data["fuli_list"][i]["type"];
-                        lemitem.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => { OnClickFulitaskGet(type); });
+                        item.transform.GetChild(5).GetComponent<Button>().onClick.AddListener(() => { OnClickFulitaskGet(type); });
                     }
                     else if (data["fuli_list"][i]["is_draw"].AsInt == 1) {
-                        Destroy(lemitem);
+                        Destroy(item);
                     }
                 }
 
@@ -391,14 +391,14 @@ public class TaskPanel : MonoBehaviour {
         else {
             NativeHelper.OnShowRewardVideo();
             MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () => {
-                Dictionary<string, string> lpostValue = new Dictionary<string, string>();
-                lpostValue.Add("uid", Singleton<ApplicationData>.Instance.UID);
-                lpostValue.Add("type", "17");
-                lpostValue.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
-                lpostValue.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
-                int number = UnityEngine.Random.Range(10, 100);
-                lpostValue.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 17 + number + Singleton<ApplicationData>.Instance.UID) + number);
-                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", lpostValue, (APIRequest apiRequest, bool isSuccess, string responseText) => {
+                Dictionary<string, string> videoDic = new Dictionary<string, string>();
+                videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+                videoDic.Add("type", "17");
+                videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
+                videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
+                int rand = UnityEngine.Random.Range(10, 100);
+                videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 17 + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (APIRequest apiRequest, bool isSuccess, string responseText) => {
                     if (isSuccess) {
 
                     }
@@ -475,14 +475,14 @@ public class TaskPanel : MonoBehaviour {
         else {
             NativeHelper.OnShowRewardVideo();
             MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () => {
-                Dictionary<string, string> lpostValue = new Dictionary<string, string>();
-                lpostValue.Add("uid", Singleton<ApplicationData>.Instance.UID);
-                lpostValue.Add("type", "18");
-                lpostValue.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
-                lpostValue.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
-                int number = UnityEngine.Random.Range(10, 100);
-                lpostValue.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 18 + number + Singleton<ApplicationData>.Instance.UID) + number);
-                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", lpostValue, (APIRequest apiRequest, bool isSuccess, string responseText) => {
+                Dictionary<string, string> videoDic = new Dictionary<string, string>();
+                videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+                videoDic.Add("type", "18");
+                videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
+                videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
+                int rand = UnityEngine.Random.Range(10, 100);
+                videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 18 + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (APIRequest apiRequest, bool isSuccess, string responseText) => {
                     if (isSuccess) {
 
                     }
@@ -558,14 +558,14 @@ public class TaskPanel : MonoBehaviour {
         else {
             NativeHelper.OnShowRewardVideo();
             MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () => {
-                Dictionary<string, string> lpostValue = new Dictionary<string, string>();
-                lpostValue.Add("uid", Singleton<ApplicationData>.Instance.UID);
-                lpostValue.Add("type", "19");
-                lpostValue.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
-                lpostValue.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
-                int number = UnityEngine.Random.Range(10, 100);
-                lpostValue.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 19 + number + Singleton<ApplicationData>.Instance.UID) + number);
-                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", lpostValue, (APIRequest apiRequest, bool isSuccess, string responseText) => {
+                Dictionary<string, string> videoDic = new Dictionary<string, string>();
+                videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+                videoDic.Add("type", "19");
+                videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
+                videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
+                int rand = UnityEngine.Random.Range(10, 100);
+                videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb" + 19 + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, (APIRequest apiRequest, bool isSuccess, string responseText) => {
                     if (isSuccess) {
 
                     }

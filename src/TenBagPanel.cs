@@ -27,7 +27,7 @@ public class TenBagPanel : MonoBehaviour
     private Button backBtn;
     private Button ruleBtn;
     private Button avatarBtn;
-    private Button ruleClsoeBtn;
+    private Button ruleCloseBtn;
     private Button inviteBtn;
     private Button avatarCloseBtn;
     private Button exitShareBtn;
@@ -75,7 +75,7 @@ public class TenBagPanel : MonoBehaviour
         backBtn = transform.Find("mainObj/Viewport/Content/main/back").GetComponent<Button>();
         ruleBtn = transform.Find("mainObj/Viewport/Content/main/rule").GetComponent<Button>();
         avatarBtn = transform.Find("mainObj/Viewport/Content/main/avatar").GetComponent<Button>();
-        ruleClsoeBtn = transform.Find("ruleObj/Image/Button").GetComponent<Button>();
+        ruleCloseBtn = transform.Find("ruleObj/Image/Button").GetComponent<Button>();
         inviteBtn = transform.Find("mainObj/Viewport/Content/main/Button").GetComponent<Button>();
         avatarCloseBtn = transform.Find("inviteObj/Image/close").GetComponent<Button>();
         exitShareBtn = transform.Find("exitObj/Image/Button").GetComponent<Button>();
@@ -111,7 +111,7 @@ public class TenBagPanel : MonoBehaviour
         });
 
         ruleBtn.onClick.AddListener(OnClickRule);
-        ruleClsoeBtn.onClick.AddListener(OnClickCloseRule);
+        ruleCloseBtn.onClick.AddListener(OnClickCloseRule);
 
         backBtn.onClick.AddListener(OnClickBack);
         avatarBtn.onClick.AddListener(OnClickAvatar);
@@ -365,8 +365,8 @@ public class TenBagPanel : MonoBehaviour
         data.Add("type", "7");
         data.Add("online_time", Singleton<ApplicationData>.Instance.Time.ToString());
         data.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL.ToString());
-        int num = UnityEngine.Random.Range(10, 100);
-        data.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb7" + num + Singleton<ApplicationData>.Instance.UID) + num);
+        int rand = UnityEngine.Random.Range(10, 100);
+        data.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("sb7" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
         APIRequest.Create("").
             Send(HTTPMethods.Get, "video/in", data, (apiRequest, isSuccess, responseText) =>
             {
@@ -375,11 +375,11 @@ public class TenBagPanel : MonoBehaviour
                     Debug.LogError("APIRquest Error");
                 }
             });
-        Dictionary<string, string> data1 = new Dictionary<string, string>();
-        data1.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        data1.Add("id", id.ToString());
+        Dictionary<string, string> doubleData = new Dictionary<string, string>();
+        doubleData.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        doubleData.Add("id", id.ToString());
         APIRequest.Create("").
-            Send(HTTPMethods.Get, "ten/double", data1, (apiRequest, isSuccess, responseText) =>
+            Send(HTTPMethods.Get, "ten/double", doubleData, (apiRequest, isSuccess, responseText) =>
             {
                 if (isSuccess)
                 {

@@ -14,12 +14,12 @@ public class bottomPanel : MonoSingleton<bottomPanel>
 
             tog.onValueChanged.AddListener((isOn) =>
             {
-                OnVauleChange(tog, isOn);
+                OnValueChange(tog, isOn);
             });
         }
     }
 
-    private void OnVauleChange(Toggle tog, bool ison)
+    private void OnValueChange(Toggle tog, bool ison)
     {
         if (curSelectIndex == int.Parse(tog.name))
         {
@@ -33,7 +33,7 @@ public class bottomPanel : MonoSingleton<bottomPanel>
 
     public void GotoOtherPanel(int index)
     {
-        // A change of tab plays the click in OnVauleChange.
+        // A change of tab plays the click in OnValueChange.
         if (curSelectIndex == index - 1)
             MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         transform.GetChild(index - 1).GetComponent<Toggle>().isOn = true;

@@ -36,13 +36,13 @@ public class firstRightPanel : MonoBehaviour
 		{
 			Toggle tog = toggleTrans.GetChild(i).GetComponent<Toggle>();
 
-			tog.onValueChanged.AddListener((isOn) => { OnSexVauleChange(tog, isOn); });
+			tog.onValueChanged.AddListener((isOn) => { OnSexValueChange(tog, isOn); });
 		}
 		for (int i = 4; i < 9; i++)
 		{
 			Toggle tog = toggleTrans.GetChild(i).GetComponent<Toggle>();
 
-			tog.onValueChanged.AddListener((isOn) => { OnAgeVauleChange(tog, isOn); });
+			tog.onValueChanged.AddListener((isOn) => { OnAgeValueChange(tog, isOn); });
 		}
 
 		continueBtn.onClick.AddListener(OnClickContinueBtn);
@@ -66,11 +66,11 @@ public class firstRightPanel : MonoBehaviour
 
 				tipsText.text = "距离下次提现机会，<color=#3887F9FF>还差" + mainPanel.Instance.tipsCount + "首歌曲</color>";
 
-				Dictionary<string, string> dic1 = new Dictionary<string, string>();
-				dic1.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
-				dic1.Add("red", mainPanel.Instance.awardCount + "");
+				Dictionary<string, string> drawDic = new Dictionary<string, string>();
+				drawDic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
+				drawDic.Add("red", mainPanel.Instance.awardCount + "");
 				APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get,
-					"gecai/draw", dic1, (apiRequest1, isSuccess1, responseText1) =>
+					"gecai/draw", drawDic, (apiRequest1, isSuccess1, responseText1) =>
 					{
 						if (!isSuccess1)
 						{
@@ -85,7 +85,7 @@ public class firstRightPanel : MonoBehaviour
 		});
 	}
 
-	private void OnSexVauleChange(Toggle tog, bool ison)
+	private void OnSexValueChange(Toggle tog, bool ison)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		for (int i = 1; i < 3; i++)
@@ -97,7 +97,7 @@ public class firstRightPanel : MonoBehaviour
 		sexSelectIndex = int.Parse(tog.gameObject.name);
 	}
 
-	private void OnAgeVauleChange(Toggle tog, bool ison)
+	private void OnAgeValueChange(Toggle tog, bool ison)
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		for (int i = 4; i < 9; i++)

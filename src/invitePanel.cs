@@ -98,7 +98,7 @@ public class invitePanel : MonoBehaviour
         _teamBtn.onClick.AddListener(() => {
             OnClickTeam("0");
         });
-        _rule_closeBtn.onClick.AddListener(OnClickClsoeRule);
+        _rule_closeBtn.onClick.AddListener(OnClickCloseRule);
         _record_closeBtn.onClick.AddListener(OnClickCloseRecord);
 
         // btnList must hold the three tabs in order 1, 2, 3. OnClickTeam uses index type - 1 to
@@ -252,7 +252,7 @@ public class invitePanel : MonoBehaviour
         _ruleObj.SetActive(true);
     }
 
-    private void OnClickClsoeRule()
+    private void OnClickCloseRule()
     {
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         _ruleObj.SetActive(false);

@@ -50,9 +50,9 @@ public class rightPanel1 : MonoBehaviour
     {
         OnClickOpen();
         //24.4.怪才闯关通关第一关
-        Dictionary<string, string> prames_5 = new Dictionary<string, string>();
-        prames_5.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", prames_5, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+        Dictionary<string, string> dic = new Dictionary<string, string>();
+        dic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", dic, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
         {
             if (isSuccess)
             {
@@ -75,9 +75,9 @@ public class rightPanel1 : MonoBehaviour
             NativeHelper.OnShowFullScreenVideo();
             MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
             {
-                Dictionary<string, string> prames_5 = new Dictionary<string, string>();
-                prames_5.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
-                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", prames_5, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+                Dictionary<string, string> dic = new Dictionary<string, string>();
+                dic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
+                APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", dic, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
                 {
                     if (isSuccess)
                     {
@@ -98,9 +98,9 @@ public class rightPanel1 : MonoBehaviour
         }
         else
         {
-            Dictionary<string, string> prames_5 = new Dictionary<string, string>();
-            prames_5.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
-            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", prames_5, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+            Dictionary<string, string> dic = new Dictionary<string, string>();
+            dic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
+            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/succ", dic, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
             {
                 if (isSuccess)
                 {
@@ -125,14 +125,14 @@ public class rightPanel1 : MonoBehaviour
         NativeHelper.OnShowRewardVideo();
         MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = () =>
         {
-            Dictionary<string, string> prames = new Dictionary<string, string>();
-            prames.Add("uid", Singleton<ApplicationData>.Instance.UID);
-            prames.Add("type", "6");
-            prames.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
-            prames.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
-            int index = UnityEngine.Random.Range(10, 100);
-            prames.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("SIGN_SALT" + index + Singleton<ApplicationData>.Instance.UID) + index);
-            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", prames, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+            Dictionary<string, string> videoDic = new Dictionary<string, string>();
+            videoDic.Add("uid", Singleton<ApplicationData>.Instance.UID);
+            videoDic.Add("type", "6");
+            videoDic.Add("online_time", Singleton<ApplicationData>.Instance.Time + "");
+            videoDic.Add("kill_pass", Singleton<ApplicationData>.Instance.CURRENT_LEVEL + "");
+            int rand = UnityEngine.Random.Range(10, 100);
+            videoDic.Add("code", UnityEngine.Random.Range(100000, 1000000) + UtilTools.EncryptString("SIGN_SALT" + rand + Singleton<ApplicationData>.Instance.UID) + rand);
+            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", videoDic, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
             {
                 if (isSuccess)
                 {
@@ -144,10 +144,10 @@ public class rightPanel1 : MonoBehaviour
                 }
             });
 
-            Dictionary<string, string> prames_3 = new Dictionary<string, string>();
-            prames_3.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
-            prames_3.Add("red", mainPanel.Instance.awardCount + "");
-            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/draw", prames_3, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+            Dictionary<string, string> dic = new Dictionary<string, string>();
+            dic.Add("uid", Singleton<ApplicationData>.Instance.UID + "");
+            dic.Add("red", mainPanel.Instance.awardCount + "");
+            APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "gecai/draw", dic, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
             {
                 if (isSuccess)
                 {
