@@ -42,31 +42,31 @@ static string shareChannel = null;
 	{
         if (!string.IsNullOrEmpty(url))
 		{
-            PlayerPrefs.SetString(flag, url);
-            PlayerPrefs.SetInt(flag1, bUseTest?1:0);
+            PlayerPrefs.SetString(testUrlKey, url);
+            PlayerPrefs.SetInt(useTestUrlKey, bUseTest?1:0);
             bUseTestServer = bUseTest;
         }
 		else
 		{
             bUseTestServer = bUseTest;
-            PlayerPrefs.SetInt(flag1, bUseTest ? 1 : 0);
+            PlayerPrefs.SetInt(useTestUrlKey, bUseTest ? 1 : 0);
         }
     }
     /// <summary>
     /// Restores the persisted test flag only when the in-memory flag is off and a test URL was
     /// saved before.
     /// </summary>
-    public static void intTestUrlConfig()
+    public static void initTestUrlConfig()
 	{
 		if (bUseTestServer) {
             bUseTestServer = true;
-        }else if (!string.IsNullOrEmpty(PlayerPrefs.GetString(flag)))
+        }else if (!string.IsNullOrEmpty(PlayerPrefs.GetString(testUrlKey)))
 		{
-            bUseTestServer=PlayerPrefs.GetInt(flag1)>0;
+            bUseTestServer=PlayerPrefs.GetInt(useTestUrlKey)>0;
 		}
 	}
-    private static string flag = "Persistent_Test_Url";
-    private static string flag1 = "use_test_url";
+    private static string testUrlKey = "Persistent_Test_Url";
+    private static string useTestUrlKey = "use_test_url";
     public delegate void APIResponseCallback(APIRequest apiRequest, bool isSuccess, string responseText);
     public delegate void APIDownloadProgressCallback(APIRequest apiRequest, float progress);
     public delegate void APIDownloadCompleteCallback(APIRequest apiRequest, bool isSuccess, int code, string savePath);
@@ -74,7 +74,7 @@ static string shareChannel = null;
     public const HTTPMethods kHttpMethodGET = HTTPMethods.Get;
     public const HTTPMethods kHttpMethodHEAD  = HTTPMethods.Head;
     public const HTTPMethods kHttpMethodPOST = HTTPMethods.Post;
-    public const HTTPMethods kHttpMethodPath = HTTPMethods.Patch;
+    public const HTTPMethods kHttpMethodPatch = HTTPMethods.Patch;
     public const HTTPMethods kHttpMethodPUT = HTTPMethods.Put;
     public const HTTPMethods kHttpMethodDELETE = HTTPMethods.Delete;
 
@@ -93,7 +93,7 @@ static string shareChannel = null;
     /// These download counters are never reset, so use a fresh instance for each download.
     /// </summary>
     int downloadContentLength = -1;
-    int donwloadedLength = 0;
+    int downloadedLength = 0;
     float downloadProgress = 0.0f;
 
 
@@ -134,8 +134,7 @@ static string shareChannel = null;
             }
 
         }
-        var apiRequest = new APIRequest(baseURL);
-        return apiRequest;
+        return new APIRequest(baseURL);
     }
     public static void resetNativeHeaders()
 	{
@@ -486,7 +485,7 @@ static string shareChannel = null;
 
             ProcessFragments(response.GetStreamedFragments());
             // Example: 1,048,576 of 4,194,304 bytes gives 0.25.
-            this.downloadProgress = (float)(donwloadedLength) / this.downloadContentLength;
+            this.downloadProgress = (float)(downloadedLength) / this.downloadContentLength;
             if (this.onDownloadProgressCallback != null)
             {
                 this.onDownloadProgressCallback(this, this.downloadProgress);
@@ -507,7 +506,7 @@ static string shareChannel = null;
                     {
                         this.onDownloadProgressCallback(this, 1.0f);
                     }
-                    Debug.LogFormat("Download Complete [{0}] {1} to {2} , data = {3} bytes", response.StatusCode, request.Uri.AbsoluteUri, downloadSavePath, donwloadedLength);
+                    Debug.LogFormat("Download Complete [{0}] {1} to {2} , data = {3} bytes", response.StatusCode, request.Uri.AbsoluteUri, downloadSavePath, downloadedLength);
                     if (this.onDownloadCompleteCallback != null)
                     {
                         this.onDownloadCompleteCallback(this, true, response.StatusCode, this.downloadSavePath);
@@ -563,7 +562,7 @@ static string shareChannel = null;
                 foreach (var buff in fragments)
                 {
                     fs.Write(buff, 0, buff.Length);
-                    donwloadedLength += buff.Length;
+                    downloadedLength += buff.Length;
 
                 }
             }

@@ -18,7 +18,7 @@ public class CircleImage : Image
 		
 		outterVertices.Clear();
 		
-		float segement_radius = (float)((Mathf.PI * 2) / (float)segements);
+		float segement_radius = (Mathf.PI * 2) / segements;
 		
 		int vertex_count = (int)(segements * fillPercent);
 		

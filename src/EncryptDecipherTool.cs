@@ -30,8 +30,7 @@ public class EncryptDecipherTool
 
         byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
-        string strPFirst=Convert.ToBase64String(resultArray, 0, resultArray.Length);
-        return strPFirst;
+        return Convert.ToBase64String(resultArray, 0, resultArray.Length);
     }
 
     public static string Decipher(string content)

@@ -297,13 +297,13 @@ public class EveryDayRedBagPanel : MonoBehaviour
 	private void OnClickOpen()
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-		if (Singleton<ApplicationData>.Instance.isLogin == 0)
+		if (Singleton<ApplicationData>.Instance.isLogin == (int)IsLogin.NOT)
 		{
 			//获取UID
 			NativeHelper.OnWeChatLogin();
 			MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = () =>
 			{
-				Singleton<ApplicationData>.Instance.isLogin = 1;
+				Singleton<ApplicationData>.Instance.isLogin = (int)IsLogin.YES;
 			};
 		}
 		else

@@ -66,7 +66,7 @@ public class LoginPanel : MonoBehaviour
                      // only the latest one runs.
                      MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = () =>
                      {
-                         ApplicationData.Instance.isLogin = 1;
+                         ApplicationData.Instance.isLogin = (int)IsLogin.YES;
 
                          this.transform.gameObject.SetActive(false);
                          // mainPanel must be a sibling of this panel under the same parent.

@@ -167,7 +167,7 @@ public class mainPanel : MonoBehaviour {
     }
     #endregion
     #region 公共
-    public void GetSong(string str = "1") {
+    public void GetSong(string add = "1") {
         // Only one getTi request runs at a time. isGet is cleared when its answer arrives, failed
         // or not.
         if (isGet)
@@ -235,7 +235,7 @@ public class mainPanel : MonoBehaviour {
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters.Add("uid", ApplicationData.Instance.UID.ToString());
         parameters.Add("ti", ApplicationData.Instance.CURRENT_LEVEL.ToString());
-        parameters.Add("add", str);
+        parameters.Add("add", add);
 
         // Each response carries the song after the current one, so the queues stay one song ahead
         // of playback.
@@ -485,14 +485,14 @@ public class mainPanel : MonoBehaviour {
     private void OnClickEveryDayBag() {
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
         //微信登陆
-        if (ApplicationData.Instance.isLogin == 0) {
+        if (ApplicationData.Instance.isLogin == (int)IsLogin.NOT) {
             //调用接口 微信登陆
             NativeHelper.OnWeChatLogin();
             //监听事件
             MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = () => {
                 // This only records the login. The panel is not opened, so the player taps again.
                 // Assigning replaces any earlier callback.
-                ApplicationData.Instance.isLogin = 1;
+                ApplicationData.Instance.isLogin = (int)IsLogin.YES;
             };
             return;
         }

@@ -608,10 +608,10 @@ public class TaskPanel : MonoBehaviour {
 
     private void OnClickEveryDayBag() {
         MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-        if (Singleton<ApplicationData>.Instance.isLogin == 0) {
+        if (Singleton<ApplicationData>.Instance.isLogin == (int)IsLogin.NOT) {
             NativeHelper.OnWeChatLogin();
             MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = () => {
-                Singleton<ApplicationData>.Instance.isLogin = 1;
+                Singleton<ApplicationData>.Instance.isLogin = (int)IsLogin.YES;
 
             }
             ;

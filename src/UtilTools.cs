@@ -291,13 +291,12 @@ public class UtilTools
     public static Color getColor(int r, int g, int b, int a)
     {
         // Keeps only byte [0] of each int, which on little-endian platforms is the low byte, so
-        // 300 becomes 44. The variable names do not match their sources, but the values still
-        // reach Color32 in r, g, b, a order.
-        byte[] bColor = BitConverter.GetBytes(r);
+        // 300 becomes 44.
+        byte[] rColor = BitConverter.GetBytes(r);
         byte[] gColor = BitConverter.GetBytes(g);
-        byte[] rColor = BitConverter.GetBytes(b);
+        byte[] bColor = BitConverter.GetBytes(b);
         byte[] aColor = BitConverter.GetBytes(a);
-        return new Color32(bColor[0], gColor[0], rColor[0], aColor[0]);
+        return new Color32(rColor[0], gColor[0], bColor[0], aColor[0]);
     }
 
     public static int[] byteArrToIntArr(byte[] bArr)
@@ -485,9 +484,9 @@ public class UtilTools
     {
         string localV = Application.version;
 
-        // The first line of the flag file overrides Application.version. This is the same file as
-        // assetBundleFlagFilePath. A missing or empty file keeps the app version.
-        string done = AssetBundleLocalExtractPath + "/done.flg";
+        // The first line of the flag file overrides Application.version. A missing or empty file
+        // keeps the app version.
+        string done = assetBundleFlagFilePath;
         if (File.Exists(done))
         {
             string[] lines = File.ReadAllLines(done);
@@ -613,7 +612,6 @@ public class UtilTools
         {
             return 0;
         }
-        int l = files.Length;
         foreach (FileInfo file in files)
         {
             ret += file.Length;
@@ -854,26 +852,26 @@ public class UtilTools
 
     public static byte[] intArr2ByteArr(int[] datas)
     {
-        int floatDataLength = datas.Length;
-        int floatTypeLength = 4;
-        byte[] allResultBytes = new byte[floatDataLength * floatTypeLength];
-        for (int i = 0; i < floatDataLength; i++)
+        int intDataLength = datas.Length;
+        int intTypeLength = 4;
+        byte[] allResultBytes = new byte[intDataLength * intTypeLength];
+        for (int i = 0; i < intDataLength; i++)
         {
-            BitConverter.GetBytes(datas[i]).CopyTo(allResultBytes, floatTypeLength * i);
+            BitConverter.GetBytes(datas[i]).CopyTo(allResultBytes, intTypeLength * i);
         }
         return allResultBytes;
     }
 
     public static byte[] shortArr2ByteArr(short[] datas)
     {
-        int floatDataLength = datas.Length;
-        if (floatDataLength == 0)
+        int shortDataLength = datas.Length;
+        if (shortDataLength == 0)
             return new byte[1];
-        int floatTypeLength = 2;
-        byte[] allResultBytes = new byte[floatDataLength * floatTypeLength];
-        for (int i = 0; i < floatDataLength; i++)
+        int shortTypeLength = 2;
+        byte[] allResultBytes = new byte[shortDataLength * shortTypeLength];
+        for (int i = 0; i < shortDataLength; i++)
         {
-            BitConverter.GetBytes(datas[i]).CopyTo(allResultBytes, floatTypeLength * i);
+            BitConverter.GetBytes(datas[i]).CopyTo(allResultBytes, shortTypeLength * i);
         }
         return allResultBytes;
     }
@@ -889,26 +887,26 @@ public class UtilTools
         int floatTypeLength = 4;
         // Integer division drops trailing bytes, so 10 bytes give 2 floats.
         int floatArrayLength = floatDataLength / floatTypeLength;
-        float[] allResultBytes = new float[floatArrayLength];
+        float[] allResultFloats = new float[floatArrayLength];
         for (int i = 0; i < floatArrayLength; i++)
         {
-            allResultBytes[i] = (BitConverter.ToSingle(datas, i * floatTypeLength));
+            allResultFloats[i] = (BitConverter.ToSingle(datas, i * floatTypeLength));
         }
-        return allResultBytes;
+        return allResultFloats;
     }
 
     public static int[] byteArr2IntArr(byte[] datas)
     {
-        int floatDataLength = datas.Length;
-        int floatTypeLength = 4;
-        int floatArrayLength = floatDataLength / floatTypeLength;
+        int intDataLength = datas.Length;
+        int intTypeLength = 4;
+        int intArrayLength = intDataLength / intTypeLength;
 
-        int[] allResultBytes = new int[floatArrayLength];
-        for (int i = 0; i < floatArrayLength; i++)
+        int[] allResultInts = new int[intArrayLength];
+        for (int i = 0; i < intArrayLength; i++)
         {
-            allResultBytes[i] = (BitConverter.ToInt32(datas, i * floatTypeLength));
+            allResultInts[i] = (BitConverter.ToInt32(datas, i * intTypeLength));
         }
-        return allResultBytes;
+        return allResultInts;
     }
 
     public static float[] convert32to16k(float[] bytes)
@@ -938,13 +936,13 @@ public class UtilTools
         try
         {
             // 计算分割后数组的长度
-            short[] RetuenData = new short[EndIndex - StartIndex + 1];
+            short[] ReturnData = new short[EndIndex - StartIndex + 1];
             // 给分割后的数组赋值
             for (int i = 0; i <= EndIndex - StartIndex; i++)
             {
-                RetuenData[i] = Source[i + StartIndex];
+                ReturnData[i] = Source[i + StartIndex];
             }
-            return RetuenData;
+            return ReturnData;
         }
         catch (IndexOutOfRangeException e)
         {

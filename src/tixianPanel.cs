@@ -892,7 +892,7 @@ public class tixianPanel : MonoBehaviour
 		NativeHelper.OnWeChatLogin();
 		MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = delegate
 		{
-			Singleton<ApplicationData>.Instance.isLogin = 1;
+			Singleton<ApplicationData>.Instance.isLogin = (int)IsLogin.YES;
 			Init();
 		};
 	}
@@ -905,14 +905,14 @@ public class tixianPanel : MonoBehaviour
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		sureCount = selectCount;
-		if (Singleton<ApplicationData>.Instance.isLogin == 0)
+		if (Singleton<ApplicationData>.Instance.isLogin == (int)IsLogin.NOT)
 		{
 			// After login the callback only marks the player as logged in and refreshes. The
 			// player has to press withdraw again.
 			NativeHelper.OnWeChatLogin();
 			MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = delegate
 			{
-				Singleton<ApplicationData>.Instance.isLogin = 1;
+				Singleton<ApplicationData>.Instance.isLogin = (int)IsLogin.YES;
 				Init();
 			};
 		}
@@ -1046,12 +1046,12 @@ public class tixianPanel : MonoBehaviour
 	{
 		MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
 		sureCount = Singleton<ApplicationData>.Instance.drawCount;
-		if (Singleton<ApplicationData>.Instance.isLogin == 0)
+		if (Singleton<ApplicationData>.Instance.isLogin == (int)IsLogin.NOT)
 		{
 			NativeHelper.OnWeChatLogin();
 			MonoSingleton<NativeHelperCallBack>.Instance.onWechatLoginAction = delegate
 			{
-				Singleton<ApplicationData>.Instance.isLogin = 1;
+				Singleton<ApplicationData>.Instance.isLogin = (int)IsLogin.YES;
 				Init();
 			};
 		}

@@ -9,11 +9,11 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>J19–J23: phone bridge, toasts, sound, API client and image loading, as the game uses them.</summary>
+/// <summary>Phone bridge, toasts, sound, API client and image loading, as the game uses them.</summary>
 public class BridgeTests
 {
     [Fact]
-    public void J19_Phone_bridge_calls_reach_the_phone_and_its_answers_do_their_part()
+    public void Phone_bridge_calls_reach_the_phone_and_its_answers_do_their_part()
     {
         using var game = Game.AtQuiz(g => Game.Data.isLogin = 1);
         int videos = 0, tenSeconds = 0;
@@ -47,7 +47,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J19_Phone_bridge_failed_video_share_before_login_and_closed_address()
+    public void Phone_bridge_failed_video_share_before_login_and_closed_address()
     {
         using var game = Game.AtQuiz(g => g.Answer("abc/is_p", "is_open", 0));
         int videos = 0;
@@ -68,7 +68,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J20_Toasts_fade_in_and_out_and_a_toast_is_ignored_while_showing()
+    public void Toasts_fade_in_and_out_and_a_toast_is_ignored_while_showing()
     {
         using var game = Game.AtQuiz();
         var image = game.Object("DialogPanel").GetComponent<Image>();
@@ -94,7 +94,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J21_Sound_plays_effects_and_music_and_caches_the_downloaded_song()
+    public void Sound_plays_effects_and_music_and_caches_the_downloaded_song()
     {
         using var game = new Game();
         var ctrl = MonoSingleton<AudioCtrl>.Instance;
@@ -162,7 +162,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J22_API_client_sends_enciphered_GET_and_POST_raw_data_and_native_headers()
+    public void API_client_sends_enciphered_GET_and_POST_raw_data_and_native_headers()
     {
         using var game = new Game();
         var got = Call(cb => APIRequest.Create().Send(BestHTTP.HTTPMethods.Get, "core/a", new Dictionary<string, string> { { "uid", "7" }, { "lv", "3" } }, cb));
@@ -193,14 +193,14 @@ public class BridgeTests
 
         APIRequest.setTestUrlPersistent("http://test.example/game/", true);
         APIRequest.bUseTestServer = false;
-        APIRequest.intTestUrlConfig();
+        APIRequest.initTestUrlConfig();
         Assert.True(APIRequest.bUseTestServer);
         APIRequest.setTestUrlPersistent("", false);
         Assert.False(APIRequest.bUseTestServer);
     }
 
     [Fact]
-    public void J22_API_client_downloads_to_a_file_and_keeps_an_existing_one()
+    public void API_client_downloads_to_a_file_and_keeps_an_existing_one()
     {
         using var game = new Game();
         string url = "http://127.0.0.1:" + game.Server.Port + "/files/song4.mp3";
@@ -240,7 +240,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J22_API_client_no_network_error_40001_time_out_and_refused_connection()
+    public void API_client_no_network_error_40001_time_out_and_refused_connection()
     {
         using var game = new Game();
         int before = game.Server.Requests().Count;
@@ -284,7 +284,7 @@ public class BridgeTests
     }
 
     [Fact]
-    public void J23_Image_loader_sets_sprites_caches_in_memory_and_on_disk()
+    public void Image_loader_sets_sprites_caches_in_memory_and_on_disk()
     {
         using var game = new Game();
         string root = "http://127.0.0.1:" + game.Server.Port + "/files/";

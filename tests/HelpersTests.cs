@@ -7,11 +7,11 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>J27–J28: UI helpers and utilities.</summary>
+/// <summary>UI helpers and utilities.</summary>
 public class HelpersTests
 {
     [Fact]
-    public void J27_UIAdaptive_matches_height_on_wide_screens_and_width_on_narrow_ones()
+    public void UIAdaptive_matches_height_on_wide_screens_and_width_on_narrow_ones()
     {
         using (var game = new Game(g => Screen.SetResolution(2340, 1080, true)))
         {
@@ -35,7 +35,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void J27_UIManager_CircleImage_loading_tips_and_the_flying_coin()
+    public void UIManager_CircleImage_loading_tips_and_the_flying_coin()
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/3");
@@ -72,7 +72,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void J28_Utilities_hash_convert_colours_arrays_versions_and_paths()
+    public void Utilities_hash_convert_colours_arrays_versions_and_paths()
     {
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", UtilTools.EncryptString("abc"));
         Assert.Equal(UtilTools.md5String("猜歌"), UtilTools.EncryptString("猜歌"));
@@ -112,7 +112,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void J28_Utilities_dates_files_text_size_screenshot_flash_and_platform()
+    public void Utilities_dates_files_text_size_screenshot_flash_and_platform()
     {
         Host.Reset(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         long begin = (long)(new DateTime(2026, 3, 4, 5, 6, 7) - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1))).TotalSeconds;

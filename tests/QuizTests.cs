@@ -6,13 +6,13 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>J1–J12: launch, login and the quiz with its reward screens, driven as a player does.</summary>
+/// <summary>Launch, login and the quiz with its reward screens, driven as a player does.</summary>
 public class QuizTests
 {
     static string Option(Game game, int i) { return game.Text("mainPanel/main/option" + i + "/Text"); }
 
     [Fact]
-    public void J1_Start_logs_in_reports_the_device_sets_review_mode_and_shows_the_screens()
+    public void Start_logs_in_reports_the_device_sets_review_mode_and_shows_the_screens()
     {
         using var game = new Game();
         Assert.Equal("", game.Last("login/uid")["uid"]);
@@ -37,7 +37,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J1_Start_with_the_server_down_still_shows_the_screens_and_logs_the_error()
+    public void Start_with_the_server_down_still_shows_the_screens_and_logs_the_error()
     {
         using var game = new Game(g => g.Server.Dispose());
         Assert.True(game.Active("loading"));
@@ -47,7 +47,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J2_Login_screen_WeChat_login_gets_a_new_uid_and_opens_the_quiz()
+    public void Login_screen_WeChat_login_gets_a_new_uid_and_opens_the_quiz()
     {
         using var game = new Game();
         game.Click("loading/xieyi");
@@ -70,7 +70,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J2_Login_screen_review_mode_hides_WeChat_and_failed_logins_are_toasted()
+    public void Login_screen_review_mode_hides_WeChat_and_failed_logins_are_toasted()
     {
         using var game = new Game(g => g.Answer("core/a", "a", 0));
         Assert.False(game.Active("loading/wxLogin"));
@@ -90,7 +90,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J3_Quiz_plays_the_song_and_a_right_answer_leads_to_the_next_question_from_the_queue()
+    public void Quiz_plays_the_song_and_a_right_answer_leads_to_the_next_question_from_the_queue()
     {
         using var game = Game.AtQuiz();
         Assert.Equal(3100, Game.Data.COIN);
@@ -122,7 +122,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J3_Quiz_wrong_answer_can_be_retried_and_no_red_bag_opens_the_other_reward()
+    public void Quiz_wrong_answer_can_be_retried_and_no_red_bag_opens_the_other_reward()
     {
         using var game = Game.AtQuizWithoutRedBag();
         game.AnswerWrong(1);
@@ -142,7 +142,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J3_Quiz_server_can_stop_for_a_video_or_open_the_daily_bag_and_one_getTi_runs_at_a_time()
+    public void Quiz_server_can_stop_for_a_video_or_open_the_daily_bag_and_one_getTi_runs_at_a_time()
     {
         using (var game = Game.AtQuiz(g => g.Answer("gecai/getTi", "default_num", 0)))
         {
@@ -172,7 +172,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J4_Balance_and_progress_show_and_a_full_bag_opens_the_withdraw_tab()
+    public void Balance_and_progress_show_and_a_full_bag_opens_the_withdraw_tab()
     {
         using var game = Game.AtQuiz();
         Assert.Equal("1.50元", game.Text("mainPanel/cash/count"));
@@ -194,7 +194,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J4_Daily_bag_asks_for_WeChat_login_first_and_invite_opens_its_screen()
+    public void Daily_bag_asks_for_WeChat_login_first_and_invite_opens_its_screen()
     {
         using var game = Game.AtQuiz();
         game.Click("mainPanel/daybag");
@@ -212,7 +212,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J5_First_launch_intro_shows_the_songs_to_go_and_start_fetches_a_song()
+    public void First_launch_intro_shows_the_songs_to_go_and_start_fetches_a_song()
     {
         using var game = new Game();
         game.Click("loading/Login");
@@ -230,7 +230,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J6_First_right_answer_shows_the_award_and_reports_sex_and_age_on_continue()
+    public void First_right_answer_shows_the_award_and_reports_sex_and_age_on_continue()
     {
         using var game = Game.AtQuiz();
         game.AnswerRight(1);
@@ -255,7 +255,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J7_Right_answer_reward_locks_next_draws_doubles_and_shows_a_full_screen_video()
+    public void Right_answer_reward_locks_next_draws_doubles_and_shows_a_full_screen_video()
     {
         using var game = Game.AtQuiz(g => Game.Data.isOpen = 1);
         game.AnswerRight(1);
@@ -290,7 +290,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J8_Right_answer_red_bag_closes_to_the_next_song_or_opens_after_a_video()
+    public void Right_answer_red_bag_closes_to_the_next_song_or_opens_after_a_video()
     {
         using var game = Game.AtQuizWithoutRedBag();
         game.AnswerRight(1);
@@ -313,7 +313,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J9_Reward_panel_shows_the_award_locks_next_and_doubles_after_a_video()
+    public void Reward_panel_shows_the_award_locks_next_and_doubles_after_a_video()
     {
         using var game = Game.AtQuizWithoutRedBag();
         game.AnswerRight(1);
@@ -339,7 +339,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J10_Review_mode_coins_take_100_a_song_and_give_80_to_119_a_right_answer()
+    public void Review_mode_coins_take_100_a_song_and_give_80_to_119_a_right_answer()
     {
         using var game = Game.AtQuiz(g => g.Answer("core/a", "a", 0));
         Assert.Equal(1, Game.Data.Check);
@@ -362,7 +362,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J11_Continue_watches_a_video_adds_songs_and_fetches_the_next_one()
+    public void Continue_watches_a_video_adds_songs_and_fetches_the_next_one()
     {
         using var game = Game.AtQuiz(g => g.Answer("gecai/getTi", "default_num", 0));
         Assert.True(game.Active("continuePanel"));
@@ -377,7 +377,7 @@ public class QuizTests
     }
 
     [Fact]
-    public void J12_Tab_bar_switches_the_four_screens_both_ways()
+    public void Tab_bar_switches_the_four_screens_both_ways()
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/3");

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
 
-/// <summary>J13–J18: tasks, daily red bag, bag wall, ten-yuan help, withdraw and invite.</summary>
+/// <summary>Tasks, daily red bag, bag wall, ten-yuan help, withdraw and invite.</summary>
 public class ScreensTests
 {
     const string Sign = "taskPanel/Image/everyday/Viewport/Content/signItem";
@@ -18,7 +18,7 @@ public class ScreensTests
     static Color TextColor(Game game, string path) { return game.Object(path).GetComponent<Text>().color; }
 
     [Fact]
-    public void J13_Tasks_fill_sign_in_and_daily_list_and_claims_open_the_reward_panel()
+    public void Tasks_fill_sign_in_and_daily_list_and_claims_open_the_reward_panel()
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/1");
@@ -54,7 +54,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J13_Tasks_sign_in_states_welfare_tab_and_review_mode_claims()
+    public void Tasks_sign_in_states_welfare_tab_and_review_mode_claims()
     {
         using (var game = Game.AtQuiz(g => g.Answer("tsk/info", "sign_next_time", 3725)))
         {
@@ -100,7 +100,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J14_Daily_red_bag_opens_today_then_the_four_bags_get_and_double()
+    public void Daily_red_bag_opens_today_then_the_four_bags_get_and_double()
     {
         using var game = Game.AtQuiz(g => Game.Data.isLogin = 1);
         game.Click("mainPanel/daybag");
@@ -139,7 +139,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J14_Daily_red_bag_newcomer_bag_video_refusal_and_login_first()
+    public void Daily_red_bag_newcomer_bag_video_refusal_and_login_first()
     {
         using (var game = Game.AtQuiz(g =>
         {
@@ -176,7 +176,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J15_Bag_wall_shows_progress_opens_after_a_video_and_doubles()
+    public void Bag_wall_shows_progress_opens_after_a_video_and_doubles()
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/2");
@@ -213,7 +213,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J15_Bag_wall_progress_steps_and_review_mode_draws_without_a_video()
+    public void Bag_wall_progress_steps_and_review_mode_draws_without_a_video()
     {
         using var game = Game.AtQuiz(g =>
         {
@@ -243,7 +243,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J16_Ten_yuan_help_doubles_through_its_states_shares_and_claims()
+    public void Ten_yuan_help_doubles_through_its_states_shares_and_claims()
     {
         using var game = Game.AtQuiz(g => Game.Data.isLogin = 1);
         MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(2);
@@ -309,7 +309,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J16_Ten_yuan_help_new_player_opens_after_the_countdown()
+    public void Ten_yuan_help_new_player_opens_after_the_countdown()
     {
         using var game = Game.AtQuiz(g => g.Answer("ten/init", "is_new", true));
         MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(2);
@@ -332,7 +332,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J17_Withdraw_fills_the_screen_and_a_covered_tier_asks_for_invites()
+    public void Withdraw_fills_the_screen_and_a_covered_tier_asks_for_invites()
     {
         using var game = Game.AtQuiz();
         game.Click("bottomPanel/3");
@@ -383,7 +383,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J17_Withdraw_refuses_low_balances_and_lower_tiers_answers_301_and_302_and_gates_0_3_on_videos()
+    public void Withdraw_refuses_low_balances_and_lower_tiers_answers_301_and_302_and_gates_0_3_on_videos()
     {
         using var game = Game.AtQuiz(g =>
         {
@@ -430,7 +430,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J17_Withdraw_converts_coins_and_draws_the_wheel_to_a_chance_or_a_coin_prize()
+    public void Withdraw_converts_coins_and_draws_the_wheel_to_a_chance_or_a_coin_prize()
     {
         using var game = Game.AtQuiz(g =>
         {
@@ -492,7 +492,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J17_Withdraw_settings_are_a_popup_and_fixed_in_review_mode()
+    public void Withdraw_settings_are_a_popup_and_fixed_in_review_mode()
     {
         using (var game = Game.AtQuiz())
         {
@@ -513,7 +513,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J18_Invite_shows_totals_records_shares_withdraws_and_lists_the_team()
+    public void Invite_shows_totals_records_shares_withdraws_and_lists_the_team()
     {
         using var game = Game.AtQuiz(g => Game.Data.isLogin = 1);
         game.Click("mainPanel/invite");
@@ -557,7 +557,7 @@ public class ScreensTests
     }
 
     [Fact]
-    public void J18_Invite_refuses_to_withdraw_0_3_or_less()
+    public void Invite_refuses_to_withdraw_0_3_or_less()
     {
         using var game = Game.AtQuiz(g => g.Answer("share/info", "money", "0.3"));
         game.Click("mainPanel/invite");

@@ -14,7 +14,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void J24_EventManager_registers_sends_with_arguments_and_unregisters()
+    public void EventManager_registers_sends_with_arguments_and_unregisters()
     {
         var events = MonoSingleton<EventManager>.Instance;
         var got = new List<string>();
@@ -39,7 +39,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void J25_ApplicationData_defaults_and_values_kept_across_a_restart()
+    public void ApplicationData_defaults_and_values_kept_across_a_restart()
     {
         var data = ApplicationData.Instance;
         Assert.Equal(1, data.Check);
@@ -64,7 +64,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void J26_EncryptDecipherTool_round_trip_with_default_and_given_key()
+    public void EncryptDecipherTool_round_trip_with_default_and_given_key()
     {
         string text = "?uid=12&ti=3&add=0&名字=歌";
         string sealedText = EncryptDecipherTool.Encrypt(text);
