@@ -10,15 +10,15 @@ public class CircleImage : Image
 	public bool fill = true;
 	public int segements = 60;
 	
-	private List<Vector3> outterVertices = new List<Vector3> ();
+	private List<Vector3> outerVertices = new List<Vector3> ();
 	
 	protected override void OnPopulateMesh (VertexHelper vh)
 	{
 		vh.Clear ();
 		
-		outterVertices.Clear();
+		outerVertices.Clear();
 		
-		float segement_radius = (Mathf.PI * 2) / segements;
+		float segment_radius = (Mathf.PI * 2) / segements;
 		
 		int vertex_count = (int)(segements * fillPercent);
 		
@@ -31,8 +31,8 @@ public class CircleImage : Image
 		float uv_center_x = (outerUV.x + outerUV.z) * 0.5f;
 		float uv_center_y = (outerUV.y + outerUV.w) * 0.5f;
 		
-		float uv_w_conutert = (outerUV.z - outerUV.x) / w;
-		float uv_h_conutert = (outerUV.w - outerUV.y) / h;
+		float uv_w_convert = (outerUV.z - outerUV.x) / w;
+		float uv_h_convert = (outerUV.w - outerUV.y) / h;
 		
 		float current_angle = 0;
 		
@@ -41,7 +41,7 @@ public class CircleImage : Image
 		UIVertex center_vert = new UIVertex ();
 		center_vert.color = color;
 		center_vert.position = temp_position;
-		center_vert.uv0 = new Vector2 (temp_position.x * uv_w_conutert + uv_center_x, temp_position.y * uv_h_conutert + uv_center_y);
+		center_vert.uv0 = new Vector2 (temp_position.x * uv_w_convert + uv_center_x, temp_position.y * uv_h_convert + uv_center_y);
 
 		vh.AddVert (center_vert);
 		
@@ -50,16 +50,16 @@ public class CircleImage : Image
 			float temp_sin = Mathf.Sin (current_angle);
 			
 			temp_position = new Vector2 (temp_cosin * radius, temp_sin * radius);
-			current_angle += segement_radius;
+			current_angle += segment_radius;
 			
 			UIVertex temp_vert = new UIVertex();
 			temp_vert.color = color;
 			temp_vert.position = temp_position;
-			temp_vert.uv0 = new Vector2 (temp_position.x * uv_w_conutert + uv_center_x, temp_position.y * uv_h_conutert + uv_center_y);
+			temp_vert.uv0 = new Vector2 (temp_position.x * uv_w_convert + uv_center_x, temp_position.y * uv_h_convert + uv_center_y);
 			vh.AddVert (temp_vert);
 			
 			//保存轮廓顶点
-			outterVertices.Add (temp_position);
+			outerVertices.Add (temp_position);
 		}
 		
 		int triangle_count = vertex_count * 3;

@@ -15,7 +15,7 @@ public class TenBagPanel : MonoBehaviour
     private Image userImage;
     private Text timeText;
     private Text countText;
-    private Text timeText1;
+    private Text endTimeText;
     private Text exitText;
     private Text exitTipsText;
     private Text avatarTipsText;
@@ -35,8 +35,8 @@ public class TenBagPanel : MonoBehaviour
     private Button exitBackBtn;
 
     private Slider slider;
-    private Slider slider1;
-    private Slider slider2;
+    private Slider exitSlider;
+    private Slider avatarSlider;
 
     private GameObject openObj;
     private GameObject mainObj;
@@ -62,7 +62,7 @@ public class TenBagPanel : MonoBehaviour
         userImage = transform.Find("inviteObj/Image/avatar").GetComponent<Image>();
         timeText = transform.Find("openObj/Image/open/Text").GetComponent<Text>();
         countText = transform.Find("openObj/Image/Text").GetComponent<Text>();
-        timeText1 = transform.Find("mainObj/Viewport/Content/main/time").GetComponent<Text>();
+        endTimeText = transform.Find("mainObj/Viewport/Content/main/time").GetComponent<Text>();
         exitText = transform.Find("exitObj/Image/Text").GetComponent<Text>();
         topText = transform.Find("mainObj/Viewport/Content/main/Image/Text").GetComponent<Text>();
         exitTipsText = transform.Find("exitObj/Image/Slider/Image/Text").GetComponent<Text>();
@@ -84,8 +84,8 @@ public class TenBagPanel : MonoBehaviour
 
 
         slider = transform.Find("mainObj/Viewport/Content/main/Slider").GetComponent<Slider>();
-        slider1 = transform.Find("exitObj/Image/Slider").GetComponent<Slider>();
-        slider2 = transform.Find("inviteObj/Image/Slider").GetComponent<Slider>();
+        exitSlider = transform.Find("exitObj/Image/Slider").GetComponent<Slider>();
+        avatarSlider = transform.Find("inviteObj/Image/Slider").GetComponent<Slider>();
 
         openObj = transform.Find("openObj").gameObject;
         mainObj = transform.Find("mainObj").gameObject;
@@ -151,7 +151,7 @@ public class TenBagPanel : MonoBehaviour
             {
                 Singleton<ApplicationData>.Instance.tenBagTime -= Time.deltaTime;
             }
-            timeText1.text = FormatTime((int)Singleton<ApplicationData>.Instance.tenBagTime) + "后到期";
+            endTimeText.text = FormatTime((int)Singleton<ApplicationData>.Instance.tenBagTime) + "后到期";
         }
         else
         {
@@ -306,8 +306,8 @@ public class TenBagPanel : MonoBehaviour
                     countText.text = "¥" + jso["money"];
                     curtext.text = jso["money"] + "<size=30>元</size>";
                     slider.value = (float)jso["money"] / 10;
-                    slider1.value = (float)jso["money"] / 10;
-                    slider2.value = (float)jso["money"] / 10;
+                    exitSlider.value = (float)jso["money"] / 10;
+                    avatarSlider.value = (float)jso["money"] / 10;
                     jinchaText.text = jso["jincha_money"] + "元";
                     exitTipsText.text = "仅差" + jso["jincha_money"] + "元";
                     avatarTipsText.text = "仅差" + jso["jincha_money"] + "元";

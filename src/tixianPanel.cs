@@ -39,9 +39,9 @@ public class tixianPanel : MonoBehaviour
 
 	private Text tixianCountText;
 
-	private Text tixianCountText1;
+	private Text levelCountText;
 
-	private Text tixianCountText2;
+	private Text videoCountText;
 
 	private Transform contentTrans;
 
@@ -159,21 +159,21 @@ public class tixianPanel : MonoBehaviour
 
 	private int hasVideoCount;
 
-	private GameObject tiXianObj2;
+	private GameObject levelObj;
 
-	private Button tixianCloseBtn2;
+	private Button levelCloseBtn;
 
 	private Button playBtn;
 
-	private Text desText;
+	private Text levelDesText;
 
-	private GameObject tiXianObj3;
+	private GameObject videoObj;
 
-	private Button tixianCloseBtn3;
+	private Button videoCloseBtn;
 
-	private Button tixianBtn3;
+	private Button videoBtn;
 
-	private Text desText3;
+	private Text videoDesText;
 
 	/// <summary>
 	/// Blocks repeated draw presses until the animation in Move has finished.
@@ -198,12 +198,12 @@ public class tixianPanel : MonoBehaviour
 		recordCloseBtn = transform.Find("record/Image/close").GetComponent<Button>();
 		tixianCloseBtn = transform.Find("tixian/Image/close").GetComponent<Button>();
 		sureBtn = transform.Find("tixian/Image/Button").GetComponent<Button>();
-		tixianCloseBtn2 = transform.Find("tixian1/Image/close").GetComponent<Button>();
+		levelCloseBtn = transform.Find("tixian1/Image/close").GetComponent<Button>();
 		playBtn = transform.Find("tixian1/Image/Button").GetComponent<Button>();
-		tixianCloseBtn3 = transform.Find("tixian2/Image/close").GetComponent<Button>();
-		tixianBtn3 = transform.Find("tixian2/Image/Button").GetComponent<Button>();
-		desText3 = transform.Find("tixian2/Image/Text (3)").GetComponent<Text>();
-		tixianCountText2 = transform.Find("tixian2/Image/count").GetComponent<Text>();
+		videoCloseBtn = transform.Find("tixian2/Image/close").GetComponent<Button>();
+		videoBtn = transform.Find("tixian2/Image/Button").GetComponent<Button>();
+		videoDesText = transform.Find("tixian2/Image/Text (3)").GetComponent<Text>();
+		videoCountText = transform.Find("tixian2/Image/count").GetComponent<Text>();
 		drawObj = transform.Find("draw").gameObject;
 		drawBtn = transform.Find("draw/grid/draw").GetComponent<Button>();
 		drawCloseBtn = transform.Find("draw/close").GetComponent<Button>();
@@ -218,8 +218,8 @@ public class tixianPanel : MonoBehaviour
 		tipsText = transform.Find("tixian/Image/Text (3)").GetComponent<Text>();
 		btnTipsImage = transform.Find("tixian/Image/Button").GetComponent<Image>();
 		tixianCountText = transform.Find("tixian/Image/count").GetComponent<Text>();
-		tixianCountText1 = transform.Find("tixian1/Image/count").GetComponent<Text>();
-		desText = transform.Find("tixian1/Image/Text (2)").GetComponent<Text>();
+		levelCountText = transform.Find("tixian1/Image/count").GetComponent<Text>();
+		levelDesText = transform.Find("tixian1/Image/Text (2)").GetComponent<Text>();
 		tipsObj = transform.Find("tips").gameObject;
 		tipsCloseBtn = transform.Find("tips/close").GetComponent<Button>();
 		continueBtn = transform.Find("tips/continue").GetComponent<Button>();
@@ -244,8 +244,8 @@ public class tixianPanel : MonoBehaviour
 		recordItem = Resources.Load<GameObject>("Prefabs/Items/recordItem");
 		recordObj = transform.Find("record").gameObject;
 		tixianObj = transform.Find("tixian").gameObject;
-		tiXianObj2 = transform.Find("tixian1").gameObject;
-		tiXianObj3 = transform.Find("tixian2").gameObject;
+		levelObj = transform.Find("tixian1").gameObject;
+		videoObj = transform.Find("tixian2").gameObject;
 		nextObj = transform.Find("Scroll View/Viewport/Content/nextObj").gameObject;
 		tixianChanceItemObj = transform.Find("Scroll View/Viewport/Content/tixianChanceItem").gameObject;
 		contentTrans = transform.Find("record/Scroll View/Viewport/Content");
@@ -353,21 +353,21 @@ public class tixianPanel : MonoBehaviour
 			NativeHelper.OnShowBanner(false);
 			drawChanceObj.SetActive(false);
 		});
-		tixianCloseBtn2.onClick.AddListener(delegate
+		levelCloseBtn.onClick.AddListener(delegate
 		{
 			MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-			tiXianObj2.SetActive(false);
+			levelObj.SetActive(false);
 		});
 		// Refreshes on close so that the video counts and balances shown come from the server.
-		tixianCloseBtn3.onClick.AddListener(delegate
+		videoCloseBtn.onClick.AddListener(delegate
 		{
 			MonoSingleton<AudioCtrl>.Instance.PlayEffectAudio("click");
-			tiXianObj3.SetActive(false);
+			videoObj.SetActive(false);
 			Init();
 		});
 		playBtn.onClick.AddListener(delegate
 		{
-			tiXianObj2.SetActive(false);
+			levelObj.SetActive(false);
 			MonoSingleton<bottomPanel>.Instance.GotoOtherPanel(1);
 		});
 		convertBtn.onClick.AddListener(OnClickConvert);
@@ -922,18 +922,18 @@ public class tixianPanel : MonoBehaviour
 		}
 		else if (selectCount == 0.3f)
 		{
-			tiXianObj3.SetActive(true);
-			tixianCountText2.text = "0.3<size=30>元</size>";
-			desText3.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
+			videoObj.SetActive(true);
+			videoCountText.text = "0.3<size=30>元</size>";
+			videoDesText.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
 			if (hasVideoCount >= needVideoCount)
 			{
-				tixianBtn3.onClick.RemoveAllListeners();
-				tixianBtn3.onClick.AddListener(OnClickSure);
+				videoBtn.onClick.RemoveAllListeners();
+				videoBtn.onClick.AddListener(OnClickSure);
 			}
 			else
 			{
-				tixianBtn3.onClick.RemoveAllListeners();
-				tixianBtn3.onClick.AddListener(delegate
+				videoBtn.onClick.RemoveAllListeners();
+				videoBtn.onClick.AddListener(delegate
 				{
 					NativeHelper.OnShowRewardVideo();
 					MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = OnVideoCloseCall;
@@ -975,9 +975,9 @@ public class tixianPanel : MonoBehaviour
 						// invite dialog. Any other code closes nothing and shows nothing.
 						if (json["code"].AsInt == 301)
 						{
-							tiXianObj2.SetActive(true);
-							tixianCountText1.text = selectCount + "<size=30>元</size>";
-							desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
+							levelObj.SetActive(true);
+							levelCountText.text = selectCount + "<size=30>元</size>";
+							levelDesText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
 						}
 						else if (json["code"].AsInt == 302)
 						{
@@ -1061,18 +1061,18 @@ public class tixianPanel : MonoBehaviour
 		}
 		else if (Singleton<ApplicationData>.Instance.drawCount == 0.3f)
 		{
-			tiXianObj3.SetActive(true);
-			tixianCountText2.text = "0.3<size=30>元</size>";
-			desText3.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
+			videoObj.SetActive(true);
+			videoCountText.text = "0.3<size=30>元</size>";
+			videoDesText.text = "看" + needVideoCount + "条视频发起提现 <color=#FF7842FF>(已看" + hasVideoCount + "条)</color>";
 			if (hasVideoCount >= needVideoCount)
 			{
-				tixianBtn3.onClick.RemoveAllListeners();
-				tixianBtn3.onClick.AddListener(OnClickSure);
+				videoBtn.onClick.RemoveAllListeners();
+				videoBtn.onClick.AddListener(OnClickSure);
 			}
 			else
 			{
-				tixianBtn3.onClick.RemoveAllListeners();
-				tixianBtn3.onClick.AddListener(delegate
+				videoBtn.onClick.RemoveAllListeners();
+				videoBtn.onClick.AddListener(delegate
 				{
 					NativeHelper.OnShowRewardVideo();
 					MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = OnVideoCloseCall;
@@ -1094,9 +1094,9 @@ public class tixianPanel : MonoBehaviour
 					JSONNode json = JSON.Parse(responseText);
 					if (json["code"].AsInt == 301)
 					{
-						tiXianObj2.SetActive(true);
-						tixianCountText1.text = Singleton<ApplicationData>.Instance.drawCount + "<size=30>元</size>";
-						desText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
+						levelObj.SetActive(true);
+						levelCountText.text = Singleton<ApplicationData>.Instance.drawCount + "<size=30>元</size>";
+						levelDesText.text = "您的猜歌关数不足，需要猜歌到<color=#FF7842FF>" + (string)json["data"]["limit"] + "关</color> 赶紧去猜歌吧！轻轻松松能过关";
 					}
 					else if (json["code"].AsInt == 302)
 					{
@@ -1185,18 +1185,18 @@ public class tixianPanel : MonoBehaviour
 			if (isSuccess)
 			{
 				JSONNode data = JSON.Parse(responseText)["data"];
-				desText3.text = "看" + (string)data["count"] + "条视频发起提现<color=#FF7842FF>(已看" + ((int)data["count"] - (int)data["will"]) + "条)</color>";
+				videoDesText.text = "看" + (string)data["count"] + "条视频发起提现<color=#FF7842FF>(已看" + ((int)data["count"] - (int)data["will"]) + "条)</color>";
 				// While videos remain, the button plays another one and sets this method again as
 				// the close handler. Each video therefore leads back here.
 				if (data["will"].AsInt == 0)
 				{
-					tixianBtn3.onClick.RemoveAllListeners();
-					tixianBtn3.onClick.AddListener(OnClickSure);
+					videoBtn.onClick.RemoveAllListeners();
+					videoBtn.onClick.AddListener(OnClickSure);
 				}
 				else
 				{
-					tixianBtn3.onClick.RemoveAllListeners();
-					tixianBtn3.onClick.AddListener(delegate
+					videoBtn.onClick.RemoveAllListeners();
+					videoBtn.onClick.AddListener(delegate
 					{
 						NativeHelper.OnShowRewardVideo();
 						MonoSingleton<NativeHelperCallBack>.Instance.onVideoCloseAction = OnVideoCloseCall;
@@ -1229,7 +1229,7 @@ public class tixianPanel : MonoBehaviour
 			if (isSuccess)
 			{
 				tixianObj.SetActive(false);
-				tiXianObj3.SetActive(false);
+				videoObj.SetActive(false);
 				Init();
 				MonoSingleton<DialogPanel>.Instance.showDialog((string)json["message"]);
 			}
